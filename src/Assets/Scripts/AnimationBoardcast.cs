@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AnimationBoardcast : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

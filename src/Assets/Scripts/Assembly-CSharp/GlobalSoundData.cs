@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class GlobalSoundData : ScriptableObject
+{
+    [Header("game")]
+    public AudioClip musicNormal;
+
+    public AudioClip musicUrgent;
+
+    public AudioClip switchAttack;
+
+    public AudioClip coins;
+
+    public AudioClip failTap;
+}

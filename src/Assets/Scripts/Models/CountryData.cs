@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class CountryData : ScriptableObject
+{
+	[System.Serializable]
+	public class Equipment
+	{
+		public ObjectData data;
+		[Range(-2, 2)]
+		public float chance = 3;
+	}
+
+	public string title;
+	public Texture2D uniqueProfile;
+	public Texture2D texture;
+	public bool micronation;
+	public Mesh bodyMesh;
+	public bool existing;
+	public ObjectData mustEquip;
+	public Equipment[] equips;
+
+	public Texture2D getTexture()
+	{
+		var t = texture ? texture : (Resources.Load<Texture2D>("flag/" + name));
+		return t;
+	}
+
+	public string getTitle()
+	{
+		if (!string.IsNullOrEmpty(title))
+			return title;
+		var t = name.Replace("_", " ");
+		return t.ToUpperInvariant();
+	}
+}
