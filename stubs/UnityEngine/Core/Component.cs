@@ -1,0 +1,47 @@
+// Stand-in for UnityEngine.Component and Behaviour (Unity is not available here).
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		[NonSerialized] internal GameObject go;
+		public GameObject gameObject { get { return go; } internal set { go = value; } }
+		public Transform transform { get { return go.transform; } }
+		public new string name { get { return go.name; } set { go.name = value; } }
+		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public bool CompareTag(string t) { return go.tag == t; }
+
+		public T GetComponent<T>() { return go.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return go.GetComponent(type); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
+		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return go.GetComponentInChildren(type, includeInactive); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return transform.GetComponentsInChildren(type, includeInactive); }
+		public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
+		public Component GetComponentInParent(Type type) { return transform.GetComponentInParent(type); }
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return transform.GetComponentsInParent<T>(includeInactive); }
+		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return transform.GetComponentsInParent(type, includeInactive); }
+
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
+		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		bool isEnabled = true;
+		public bool enabled
+		{
+			get { return isEnabled; }
+			set
+			{
+				if (isEnabled == value) return;
+				isEnabled = value;
+				if (go != null && go.activeInHierarchy && go.awoken) EngineLoop.EnabledChanged(this, value);
+			}
+		}
+		public bool isActiveAndEnabled { get { return isEnabled && go != null && go.activeInHierarchy; } }
+	}
+}
