@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -19,8 +20,18 @@ namespace Play
 			Debug.isDebugBuild = developmentBuild;
 			Screen.width = 1280; Screen.height = 720;
 			Scenes.RegisterAll();
+			RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
 			SceneManager.LoadScene(scene ?? EngineLoop.SceneOrder[0]);
 			EngineLoop.Step();
+		}
+
+		// The game's [RuntimeInitializeOnLoadMethod] methods, as the player runs them at start.
+		static void RunInitializers(RuntimeInitializeLoadType when)
+		{
+			var methods = typeof(GameController).Assembly.GetTypes()
+				.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()?.loadType == when);
+			foreach (MethodInfo m in methods) m.Invoke(null, null);
 		}
 
 		public static void Run(float seconds, ScriptInput input = null)

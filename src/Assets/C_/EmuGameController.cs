@@ -215,9 +215,9 @@ public class EmuGameController : GameController {
 	public bool devSkipTutor=false;
 	IEnumerator doGameProcess() {
 		if (this.devSkipTutor&&Application.isEditor) {
-			skipTutor = true;
+			MainData.settingData.skipTutor = true;
 		}
-		if (!skipTutor) {
+		if (!MainData.settingData.skipTutor) {
 			List<string> strs = TextManager.general.GetList ("tutor_emu");
 			for (int i = 0; i < strs.Count; i++) {
 				if (i == strs.Count - 1) {

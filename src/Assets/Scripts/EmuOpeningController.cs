@@ -60,7 +60,7 @@ public class EmuOpeningController : MonoBehaviour
 
     IEnumerator speak()
     {
-        List<string> script = TextManager.script.GetList(speakKey);
+        List<string> script = TextManager.general.GetList(speakKey);
         foreach (string line in script) {
             string text = line;
             float time = 2 + text.Length * 0.4f;

@@ -229,7 +229,7 @@ public class MainGameController : GameController {
                 repulsiveObj.relative = currentCrisis.source;
 
                 return spawnObj;
-            } else if (currentCrisis.crisisType == CrisisData.CrisisType.Depress) {
+            } else if (currentCrisis.crisisType == CrisisData.CrisisType.CountryAction) {
                 if (ball == null) {
                     List<CountryBall> targets = CountryBall.getInnocentList();
                     if (targets.Count > 0) {

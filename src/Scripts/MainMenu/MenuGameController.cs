@@ -32,11 +32,11 @@ public class MenuGameController : MonoBehaviour {
 
 	void Awake()
 	{
-		GlobalEventManager.AddEvent("CensorshipToggle", OnCensorshipToggle);
+		MainEventListener.AddEvent("CensorshipToggle", OnCensorshipToggle);
 	}
 	void OnDestroy()
 	{
-		GlobalEventManager.RemoveEvent("CensorshipToggle", OnCensorshipToggle);
+		MainEventListener.RemoveEvent("CensorshipToggle", OnCensorshipToggle);
 	}
 	void OnCensorshipToggle()
 	{

@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop (Unity is not available here). The start program (Play) drives it: it registers
 // scene builders and prefabs, then steps frames at a fixed step. Each frame: time, input, Start, FixedUpdate and
-// physics, Update, Invoke, coroutines, animation/tweens/audio, LateUpdate, end-of-frame coroutines, destruction,
+// physics, Update, coroutines, animation/tweens/audio, LateUpdate, end-of-frame coroutines, destruction,
 // scene loads.
 using System;
 using System.Collections.Generic;
@@ -181,10 +181,8 @@ namespace UnityEngine
 			Input.BeginFrame();
 			EventSystems.EventSystem.Step();
 			ForBehaviours(m => { if (!m.startDone) { m.startDone = true; m.Call("Start"); } });
-			ForBehaviours(m => m.Call("FixedUpdate"));
 			Physics.Step();
 			ForBehaviours(m => m.Call("Update"));
-			ForBehaviours(m => m.RunInvokes());
 			RunCoroutines(false);
 			Animation.StepAll();
 			AudioSource.StepAll();
@@ -211,11 +209,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void SendToAll(string message, object arg)
-		{
-			ForBehaviours(m => m.Call(message, arg));
-		}
-
 		// Clears every object, time and the registries, for a fresh start (tests).
 		public static void Reset()
 		{
@@ -237,9 +230,6 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float fixedDeltaTime { get { return deltaTime; } set { } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-		internal static float levelLoadTime;
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
 
@@ -251,6 +241,6 @@ namespace UnityEngine
 			deltaTime = step * timeScale;
 			time += deltaTime;
 		}
-		internal static void ResetClock() { time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0; frameCount = 0; timeScale = 1; }
+		internal static void ResetClock() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
 	}
 }

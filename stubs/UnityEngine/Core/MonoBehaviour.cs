@@ -18,7 +18,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool awakeDone, startDone, enableSent;
 		[NonSerialized] internal List<Coroutine> coroutines = new List<Coroutine>();
-		[NonSerialized] internal List<(string method, float time, float repeat)> invokes = new List<(string, float, float)>();
 
 		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 		internal static MethodInfo FindMethod(Type type, string name)
@@ -73,24 +72,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in coroutines.Where(c => c.methodName == methodName).ToList()) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToList()) c.Stop(); }
 
-		public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time, -1)); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add((methodName, Time.time + time, repeatRate)); }
-		public void CancelInvoke() { invokes.Clear(); }
-		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-		public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
-		internal void RunInvokes()
-		{
-			for (int i = 0; i < invokes.Count; i++)
-			{
-				var inv = invokes[i];
-				if (inv.time > Time.time) continue;
-				if (inv.repeat < 0) invokes.RemoveAt(i--);
-				else invokes[i] = (inv.method, inv.time + Math.Max(inv.repeat, 0.0001f), inv.repeat);
-				Call(inv.method);
-				if (this == null || !isActiveAndEnabled) return;
-			}
-		}
-
 		public static void print(object message) { Debug.Log(message); }
 	}
 
@@ -101,7 +82,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForFixedUpdate : YieldInstruction { }
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -114,18 +94,6 @@ namespace UnityEngine
 		readonly float until;
 		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
 		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
 	}
 
 	// A running coroutine: a stack of IEnumerators (nested ones are pushed) and what it waits for.

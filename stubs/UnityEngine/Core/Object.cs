@@ -13,9 +13,13 @@ namespace UnityEngine
 		[NonSerialized] readonly int instanceId = nextId++;
 		string objectName;
 
-		public string name { get { return objectName; } set { objectName = value; } }
+		public string name
+		{
+			get { return this is Component c ? c.gameObject.name : objectName; }
+			set { if (this is Component c) c.gameObject.name = value; else objectName = value; }
+		}
 		public int GetInstanceID() { return instanceId; }
-		public override string ToString() { return (objectName ?? "") + " (" + GetType().Name + ")"; }
+		public override string ToString() { return (name ?? "") + " (" + GetType().Name + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
 		public override int GetHashCode() { return instanceId; }
 
@@ -42,7 +46,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			EngineLoop.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;

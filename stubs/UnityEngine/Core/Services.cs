@@ -82,13 +82,9 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public enum KeyCode { None, Space, Escape, Menu, A, D, F, R, S, T }
-
-	public struct Touch { public Vector2 position; public int fingerId; }
 
 	public static class Input
 	{
@@ -102,17 +98,15 @@ namespace UnityEngine
 
 		internal static void BeginFrame()
 		{
-			downNow = held && !lastHeld; upNow = !held && lastHeld;
+			downNow = held && !lastHeld;
 			lastHeld = held;
 			keysDown.Clear(); keysDown.UnionWith(keysQueued); keysQueued.Clear();
 		}
-		static bool lastHeld, downNow, upNow;
+		static bool lastHeld, downNow;
 		public static bool GetMouseButtonDown(int button) { return button == 0 && downNow; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && upNow; }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static int touchCount { get { return held ? 1 : 0; } }
-		public static Touch GetTouch(int index) { return new Touch { position = mousePosition }; }
 	}
 
 	public class AsyncOperation : YieldInstruction
@@ -123,7 +117,6 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
@@ -132,7 +125,13 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
+	// Marks a static method that the player runs once when the game starts (the start program calls them).
+	[AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
+	{
+		public RuntimeInitializeLoadType loadType;
+		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType = RuntimeInitializeLoadType.AfterSceneLoad) { this.loadType = loadType; }
+	}
 
 	public struct LayerMask
 	{
@@ -152,8 +151,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get { return EngineLoop.SceneOrder.IndexOf(name); } }
-		public bool IsValid() { return name != null; }
 	}
 
 	public static class SceneManager
@@ -198,7 +195,6 @@ namespace UnityEngine.SceneManagement
 				{
 					EngineLoop.UnloadScene(null, true);
 					activeSceneName = l.scene;
-					Time.levelLoadTime = Time.time;
 				}
 				EngineLoop.BuildScene(l.scene);
 				l.op.progress = 1; l.op.isDone = true;

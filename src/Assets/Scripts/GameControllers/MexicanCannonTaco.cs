@@ -52,7 +52,7 @@ public class MexicanCannonTaco : Projectile
 
             if (ally != null)
             {
-                if (wallController && wallController.ps.gameObject == ((MonoBehaviour)ally).gameObject)
+                if (wallController && wallController.us.gameObject == ((MonoBehaviour)ally).gameObject)
                 {
                     GameController.getInstance<WallGameController>().changeHealth(-damage.damage);
                 }

@@ -153,7 +153,7 @@ public class TestGameController : GameController
                 ro.data = currentCrisis;
                 ro.relative = currentCrisis.source;
             }
-            else if (currentCrisis.crisisType == CrisisData.CrisisType.Atomic)
+            else if (currentCrisis.crisisType == CrisisData.CrisisType.CountryAction)
             {
                 if (ball == null)
                 {

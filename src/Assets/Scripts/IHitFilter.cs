@@ -1,0 +1,3 @@
+public interface IHitFilter {
+	DamageData processDamage(DamageData damageData);
+}

@@ -1,0 +1,4 @@
+public interface IHittable {
+	void damage(DamageData damageData);
+	float getHealthRate();
+}

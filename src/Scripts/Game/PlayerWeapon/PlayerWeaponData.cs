@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PlayerWeaponData : ScriptableObject {
+	public PlayerWeapon entity;
+	public Sprite icon;
+	public string title;
+	[TextArea]
+	public string description;
+	public int price;
+}
