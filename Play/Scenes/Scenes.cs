@@ -1,5 +1,7 @@
 // The scene registry: each scene's builder under the name the code loads it by, in build order (the first is the
-// start scene). Each builder sets only what a scene file would hold.
+// start scene), and the prefabs the code loads from Resources or that data assets name. Each builder sets only what
+// a scene file would hold; each scene's file implements its part.
+using System;
 using UnityEngine;
 
 namespace Play
@@ -8,10 +10,31 @@ namespace Play
 	{
 		public static void RegisterAll()
 		{
-			Register("empty", () => Common.Camera());
+			RegisterCommonPrefabs();
+			RegisterOpening();
+			RegisterMenu();
+			RegisterMain();
+			RegisterWeapons();
+			RegisterCrises();
+			RegisterTest();
+			RegisterWall();
+			RegisterEmu();
+			RegisterGameOver();
+			if (EngineLoop.SceneOrder.Count == 0) Register("empty", () => Common.Camera());
 		}
 
-		static void Register(string name, System.Action build)
+		static partial void RegisterCommonPrefabs();
+		static partial void RegisterOpening();
+		static partial void RegisterMenu();
+		static partial void RegisterMain();
+		static partial void RegisterWeapons();
+		static partial void RegisterCrises();
+		static partial void RegisterTest();
+		static partial void RegisterWall();
+		static partial void RegisterEmu();
+		static partial void RegisterGameOver();
+
+		static void Register(string name, Action build)
 		{
 			EngineLoop.SceneBuilders[name] = () => { Common.EventSystemObject(); build(); };
 			EngineLoop.SceneOrder.Add(name);
