@@ -80,7 +80,6 @@ public class MenuComicController : MonoBehaviour {
 			if (unlockAll || MainData.contentUnlockedList.Contains(gametype)) {
 				AddButton(movieIcon, data.title, () => {
 					if(data.gameover == MainData.GameOverType.Normal) {
-						MainData.gameoverPreview = true;
 						MainData.gameoverPreviewFallback = () => {
 							MainData.gameoverPreviewFallback = null;
 							foreach (var go in disableObjects) {

@@ -221,6 +221,7 @@ public class GameController : MonoBehaviour {
 
 		TempData.current.scoreRecord = score;
 		TempData.current.timeRecord = gameTimer;
+		TempData.current.worldPeaceRecord = worldPeaceTimer;
 
 		float startTime = Time.realtimeSinceStartup;
 		Time.timeScale = 0;

@@ -20,6 +20,7 @@ public class MainData {
 	}
 
 	public const string defaultCountry = "united_state_america";
+	public const string defaultWeapons = "tap,nuclear,sniper";
 	public const int dailyMovieLimit = 5;
 
 	public static List<CountryData> countryList;
@@ -44,6 +45,7 @@ public class MainData {
 	public static bool developMode;
 	public static bool gameoverPreview;
 	public static Action gameoverPreviewFallback;
+	public int stage;
 
 	public static ObscuredInt coins { get { return ObscuredPrefs.GetInt("coins"); } set { ObscuredPrefs.SetInt("coins", value); } }
 	public static float gameTime { get { return PlayerPrefs.GetFloat("gameTime"); } set { PlayerPrefs.SetFloat("gameTime", value); } }
@@ -75,7 +77,7 @@ public class MainData {
 		weaponUnlockedList = loadList("weaponUnlocked", weaponList, "");
 		unlockedGameModes = names("unlockedGameModes", "");
 		contentUnlockedList = names("contentUnlocked", "");
-		weaponSelectedList = loadList("weaponSelected", weaponList, string.Join(",", weaponList.Where(w => w.price == 0).Select(w => w.name)));
+		weaponSelectedList = loadList("weaponSelected", weaponList, defaultWeapons);
 		loadSelectedAvatar();
 	}
 

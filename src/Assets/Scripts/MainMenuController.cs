@@ -65,7 +65,7 @@ public class MainMenuController : MonoBehaviour {
 		StartCoroutine("loadNews");
 	}
 
-	public NewsPanel newsPanel;
+	public NewsPanelV2 newsPanel;
 	public string newsAPI;
 	System.Collections.IEnumerator loadNews() {
 		newsPanel.init();

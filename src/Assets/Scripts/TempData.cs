@@ -16,6 +16,7 @@ public class TempData {
 
 	public int scoreRecord;
 	public float timeRecord;
+	public float worldPeaceRecord;
 
 	public int crisisFixedRecord;
 	public int innocentKillRecord;

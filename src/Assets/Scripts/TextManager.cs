@@ -24,11 +24,11 @@ public class TextManager
 
         foreach (var weapon in MainData.weaponList)
         {
-            dict.Add(weapon.name, TextPack.LoadFromStreamingFolder($"weapon/{weapon.name}.txt"));
+            dict[weapon.name] = TextPack.LoadFromStreamingFolder($"weapon/{weapon.name}.txt");
         }
         foreach (var crisis in Resources.LoadAll<CrisisData>("crisis"))
         {
-            dict.Add(crisis.name, TextPack.LoadFromStreamingFolder($"crisis/{crisis.name}.txt"));
+            dict[crisis.name] = TextPack.LoadFromStreamingFolder($"crisis/{crisis.name}.txt");
         }
         Debug.Log("init done");
     }

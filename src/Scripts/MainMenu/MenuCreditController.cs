@@ -82,12 +82,12 @@ public class MenuCreditController : MonoBehaviour
 			if(MainData.developMode)
 			{
 				MainData.developMode=false;
-				messageCanvas.GetComponentInChildren<Text>().text = messageRelock;
+				messageCanvas.GetComponentInChildren<Text>(true).text = messageRelock;
 				
 			}else
 			{
 				MainData.developMode=true;
-				messageCanvas.GetComponentInChildren<Text>().text = messageUnlock;
+				messageCanvas.GetComponentInChildren<Text>(true).text = messageUnlock;
 			}
 			tapCount =0;
 			messageCanvas.gameObject.SetActive(true);

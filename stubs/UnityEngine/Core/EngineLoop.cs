@@ -1,7 +1,7 @@
 // Stand-in for Unity's player loop (Unity is not available here). The start program (Play) drives it: it registers
 // scene builders and prefabs, then steps frames at a fixed step. Each frame: time, input, Start, FixedUpdate and
 // physics, Update, coroutines, animation/tweens/audio, LateUpdate, end-of-frame coroutines, destruction,
-// scene loads.
+// scene loads. A behaviour made after this frame's Start pass gets its Update and LateUpdate from the next frame on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -182,14 +182,14 @@ namespace UnityEngine
 			EventSystems.EventSystem.Step();
 			ForBehaviours(m => { if (!m.startDone) { m.startDone = true; m.Call("Start"); } });
 			Physics.Step();
-			ForBehaviours(m => m.Call("Update"));
+			ForBehaviours(m => { if (m.startDone) m.Call("Update"); });
 			RunCoroutines(false);
 			Animation.StepAll();
 			AudioSource.StepAll();
 			DG.Tweening.DOTween.Step();
 			UI.Graphic.StepAll();
 			FrameHooks?.Invoke();
-			ForBehaviours(m => m.Call("LateUpdate"));
+			ForBehaviours(m => { if (m.startDone) m.Call("LateUpdate"); });
 			RunCoroutines(true);
 			foreach (var d in destroyQueue.Where(d => d.time <= Time.time).ToList())
 			{

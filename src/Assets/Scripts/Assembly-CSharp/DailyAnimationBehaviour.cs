@@ -27,9 +27,10 @@ public class DailyAnimationBehaviour : AdditionalAI
 		{
 			yield return null;
 		}
+		ball.doNextAction();
 	}
 
-	public virtual Coroutine decideAction(CountryBall ball)
+	public override Coroutine doAction(CountryBall ball)
 	{
 		return StartCoroutine(doWork(ball));
 	}

@@ -85,17 +85,17 @@ public class OpeningController : MonoBehaviour {
 				//In English
 				if(SystemLanguage.English == Application.systemLanguage) {
 					LocalizationLibrary.PostpareAudio(speakKey);
-					LocalizationManager.Play(speakKey);
+					LocalisationManager.Play(speakKey);
 
 					//bindingt
 					LocalizationLibrary.ResetAudio();
-					AudioSource audio = LocalizationManager.GetAudioSource(speakKey).PostpareAudio(speakKey);
+					AudioSource audio = LocalisationManager.GetAudioSource(speakKey).PostpareAudio(speakKey);
 					audio.pitch = 1;
 				}
 				//In Other language
 				else {
 					LocalizationLibrary.PostpareAudio(speakIosKey);
-					LocalizationManager.Play(speakIosKey);
+					LocalisationManager.Play(speakIosKey);
 				}
 				//bind
 				CountryBallSkeleton skeleton = usa.currentSkeleton;

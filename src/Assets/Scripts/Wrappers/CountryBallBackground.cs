@@ -10,6 +10,7 @@ public class CountryBallBackground : CountryBallBase
 	public ObjectData decorationInsert;
 	public ObjectData toolInHandInsert;
 	public Texture faceInsert;
+	public CountryBallSkeleton currentSkeleton { get { return new CountryBallSkeleton { renderer = renderer }; } }
 
 	Coroutine current;
 	Vector3 oriScale;

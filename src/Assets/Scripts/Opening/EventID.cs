@@ -1,0 +1,5 @@
+// The events a behaviour posts with PostEvent.
+public enum EventID {
+	UIBLOCK_ADD,
+	UIBLOCK_REMOVE,
+}
