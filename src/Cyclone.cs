@@ -90,11 +90,11 @@ public class Cyclone : MonoBehaviour, IHittable
 
         var flow = GetComponentInChildren<RepulsiveObject>();
 
-        flow.hp -= damageData.damage;
+        flow.damage(damageData.damage);
 
         FlashEffect.create(centerArea.gameObject, 0.5f);
 
-        if (flow.hp < 0)
+        if (flow.hp <= 0)
         {
             GameController.unregisterCrisis(this);
 

@@ -40,8 +40,8 @@ namespace Play
 		public static T Prefab<T>(string path, Func<T> build) where T : UnityEngine.Object
 		{
 			T root = null;
-			EngineLoop.Build(() => root = build());
-			return EngineLoop.MakePrefab(root, path);
+			EngineLoop.Build(() => root = EngineLoop.MakePrefab(build(), path)); // an asset before the build's Awake calls
+			return root;
 		}
 
 		// An overlay canvas filling the screen; children are laid out in screen pixels from its centre.

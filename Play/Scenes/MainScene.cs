@@ -37,8 +37,9 @@ namespace Play
 			tutor.arrow.gameObject.SetActive(false);
 		}
 
-		// What every game mode's scene holds, around its controller T; hud is the overlay canvas for the mode's own UI.
-		public static T Shared<T>(string gameID, out RectTransform hud) where T : GameController
+		// What every game mode's scene holds, around its controller T (and upper panel P); hud is the overlay canvas for the mode's own UI.
+		public static T Shared<T>(string gameID, out RectTransform hud) where T : GameController { return Shared<T, UpperPanel>(gameID, out hud); }
+		public static T Shared<T, P>(string gameID, out RectTransform hud) where T : GameController where P : UpperPanel
 		{
 			var planet = Common.Add<Planet>("planet");
 			planet.radius = 68;
@@ -74,7 +75,7 @@ namespace Play
 			Trigger(lib.dragArea, EventTriggerType.Drag, orbit.onEarthDrag);
 			Trigger(lib.dragArea, EventTriggerType.EndDrag, orbit.onEarthDragEnd);
 
-			var upper = game.upperPanel = Common.Ui<UpperPanel>("upperPanel", hud, 0, 310, 1280, 100);
+			var upper = game.upperPanel = Common.Ui<P>("upperPanel", hud, 0, 310, 1280, 100);
 			upper.score = Common.Text("score", upper.transform, "000000", 480, 0, 200, 40);
 			var bar = upper.happinessBar = Common.Ui<HappinessBar>("happinessBar", upper.transform, 0, 10, 400, 30);
 			bar.barBack = (RectTransform)Common.Image("barBack", bar.transform, 0, 0, 400, 30).transform;
@@ -86,7 +87,9 @@ namespace Play
 			bar.reducingEffect.raycastTarget = false;
 			Transform desk = Common.Go("upperPanelBalls", null, new Vector3(0, 1000, 0)).transform;
 			upper.leftBall = Balls.UpperBall("avatarBall", desk, new Vector3(-10, 0, 0), true);
-			upper.rightBall = Balls.UpperBall("usaBall", desk, new Vector3(10, 0, 0), false);
+			Transform usaDesk = Common.Go("usaDesk", desk, new Vector3(10, 0, 0)).transform; // the US ball at its table
+			Common.Go("table", usaDesk, new Vector3(0, 0, -2));
+			upper.rightBall = Balls.UpperBall("usaBall", usaDesk, Vector3.zero, false);
 			upper.rightBall.renderer.sharedMaterial.mainTexture = Resources.Load<Texture2D>("flag/united_state_america");
 			Common.Button("pauseButton", hud, game.onPauseTap, -590, 310, 80, 80);
 

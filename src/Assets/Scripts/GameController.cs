@@ -26,6 +26,7 @@ public class GameController : MonoBehaviour {
 		public GameObject piggySource;
 		public GlobalSoundData globalSound;
 		public AudioSource losingAlert;
+		public BackgroundMusic[] backgroundMusic;
 	}
 
 	public string gameID;
@@ -355,4 +356,8 @@ public class GameController : MonoBehaviour {
 	}
 
     public virtual void OnCountryKill(CountryBall ball, DamageData damage) { }
+
+	public RetryPage retryPage;
+	public bool isReady() { return gameTimer > 0; }
+	public void doIntermission(System.Action setUp) { isGameOver = true; setUp(); }
 }

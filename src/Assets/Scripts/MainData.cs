@@ -179,4 +179,8 @@ public class MainData {
 		}
 		ball.setObject(randomOf(equipmentList));
 	}
+
+	public static List<BonusScoreType> bonusScores = new List<BonusScoreType>();
+	public static bool wallOpened { get { return PlayerPrefs.GetInt("wallOpened") == 1; } set { PlayerPrefs.SetInt("wallOpened", value ? 1 : 0); } }
+	public static void addToList<T>(List<T> list, T item) { if (!list.Contains(item)) list.Add(item); }
 }

@@ -26,7 +26,7 @@ public class TrooperCountryBall : CountryBallBase,IHittable {
 	public float hpRecover = 1;
 
 	Coroutine specialMove;
-	void OnEnable()
+	void Start()
 	{
 		hp = hpMax;
 		GameController.instance.setHealthUI(transform,16f,true);

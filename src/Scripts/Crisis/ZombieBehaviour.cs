@@ -10,6 +10,14 @@ public class ZombieBehaviour : AdditionalAI {
 	public float biteDistance = 12f;
 	bool transformed;
 
+	void OnEnable() {
+		GameController.registerCrisis(this);
+	}
+
+	void OnDisable() {
+		GameController.unregisterCrisis(this);
+	}
+
 	void Start() {
 		var ball = GetComponent<CountryBall>();
 		ball.setFace(apocalypse.zombieLook, true);

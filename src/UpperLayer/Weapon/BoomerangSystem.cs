@@ -58,7 +58,7 @@ public class BoomerangSystem : PlayerWeapon
             progress = Mathf.MoveTowards(progress, 0, Time.deltaTime/throwTime);
         else {
             if (Time.time - lastSound > 0.25f) {
-                MusicSoundController.playSound(swoshSound).pitch = Random.Range(0.9f, 1.1f);
+                MusicSoundController.playSound(swoshSound)?.pitch = Random.Range(0.9f, 1.1f);
                 lastSound = Time.time;
             }
             progress = Mathf.MoveTowards(progress, 1, Time.deltaTime/throwTime);
@@ -109,7 +109,7 @@ public class BoomerangSystem : PlayerWeapon
             param.position = collision.contacts[0].point;
             particleVFX.Emit(param, 1);
 
-            MusicSoundController.playSound(hitSound).pitch = Random.Range(0.9f, 1.1f);
+            MusicSoundController.playSound(hitSound)?.pitch = Random.Range(0.9f, 1.1f);
         
             var damageData = damage.clone();
             GameController.DoDamageModify(this, damageData);

@@ -30,7 +30,7 @@ public class ElectricShock : PlayerWeapon
             GameController.instance.commonLibrary.upperTextBubble.showText( list[UnityEngine.Random.Range(0, list.Count)], false );
         } else {
             var weaponList = TextManager.GetList(data.name, "common");
-            var countryList = TextManager.GetList(this.name, MainData.avatarCountry.name);
+            var countryList = TextManager.GetList(data.name, MainData.avatarCountry.name);
             if (countryList != null)
                 weaponList.AddRange(countryList);
             GameController.instance.commonLibrary.upperTextBubble.showText( weaponList[UnityEngine.Random.Range(0, weaponList.Count)], true );

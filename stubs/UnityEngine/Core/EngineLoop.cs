@@ -191,11 +191,12 @@ namespace UnityEngine
 			FrameHooks?.Invoke();
 			ForBehaviours(m => { if (m.startDone) m.Call("LateUpdate"); });
 			RunCoroutines(true);
-			foreach (var d in destroyQueue.Where(d => d.time <= Time.time).ToList())
-			{
-				destroyQueue.Remove(d);
-				DestroyNow(d.obj);
-			}
+			while (destroyQueue.Any(d => d.time <= Time.time)) // as Unity, also what OnDestroy destroys
+				foreach (var d in destroyQueue.Where(d => d.time <= Time.time).ToList())
+				{
+					destroyQueue.Remove(d);
+					DestroyNow(d.obj);
+				}
 			SceneManagement.SceneManager.ProcessLoads();
 		}
 

@@ -32,4 +32,7 @@ public class CountryData : ScriptableObject
 		var t = name.Replace("_", " ");
 		return t.ToUpperInvariant();
 	}
+
+	public bool initialUnlocked { get { return name == MainData.defaultCountry; } }
+	public string[] unlockKeys { get { return new[] { name }; } }
 }

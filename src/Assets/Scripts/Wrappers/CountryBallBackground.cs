@@ -141,4 +141,21 @@ public class CountryBallBackground : CountryBallBase
 		if (current != null)
 			StopCoroutine(current);
 	}
+
+	public AnimationClip lookAndPickAnimation;
+	public AnimationClip crossAnimation;
+	public bool unlocked = true;
+	public string unlockKey;
+
+	public IEnumerator lookAndPick()
+	{
+		doAnimation(lookAndPickAnimation);
+		yield return new WaitForSeconds(lookAndPickAnimation.length);
+	}
+
+	public IEnumerator cross()
+	{
+		doAnimation(crossAnimation);
+		yield return new WaitForSeconds(crossAnimation.length);
+	}
 }

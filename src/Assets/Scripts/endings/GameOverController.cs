@@ -46,6 +46,7 @@ public class GameOverController : MonoBehaviour
 		MainData.worldPeaceTime += run.worldPeaceRecord;
 		MainData.problemSolves += run.crisisFixedRecord;
 		MainData.innocentKills += run.innocentKillRecord;
+		MainData.earnCoin(run.coinRecord);
 		foreach (var field in typeof(TempData).GetFields()) {
 			if (field.FieldType == typeof(int)) ObscuredPrefs.SetInt(field.Name, ObscuredPrefs.GetInt(field.Name) + (int)field.GetValue(run));
 		}

@@ -35,7 +35,7 @@ public class FlameThrowSystem : PlayerWeapon
 
     private void Start()
     {
-        crosshair.gameObject.SetActive(false);
+        crosshair.gameObject.SetActive(_isActiviated);
         crosshairImage = crosshair.GetComponent<Graphic>();
         crosshairImage.color = new Color(1f, 1f, 1f, 0.5f);
     }
@@ -213,6 +213,7 @@ public class FlameThrowSystem : PlayerWeapon
         Collider[] allofColliders = Physics.OverlapSphere(position, effectiveRadius);
 
         DamageData currentDamage = damage.clone();
+        GameController.DoDamageModify(this, currentDamage);
 
         foreach (Collider c in allofColliders)
         {
@@ -220,12 +221,14 @@ public class FlameThrowSystem : PlayerWeapon
 
             if (hittable != null)
             {
-                hittable.damage(damage);
+                hittable.damage(currentDamage);
                 MonoBehaviour mb = hittable as MonoBehaviour;
                 FlameBurn fb = mb.GetComponentInChildren<FlameBurn>();
 
                 if (fb == null)
                 {
+                    TempData.current.flamethrowRecord++;
+
                     fb = Instantiate(flameSource);
                     fb.transform.parent = mb.transform;
                     fb.transform.localPosition = Vector3.zero;

@@ -152,6 +152,12 @@ public class InternetMonitoringSystem : PlayerWeapon
             return;
         }
 
+        if (getProgress() < 1f)
+        {
+            MusicSoundController.playSound(GameController.instance.commonLibrary.globalSound.failTap, 1f);
+            return;
+        }
+
         if (_isActiviated)
         {
             RaycastHit raycastHit;

@@ -7,4 +7,6 @@ public class PlayerWeaponData : ScriptableObject {
 	[TextArea]
 	public string description;
 	public int price;
+	public bool initialUnlocked { get { return price == 0; } }
+	public string initialUnlockKey { get { return name; } }
 }

@@ -53,7 +53,7 @@ public class McFreedomSystem : PlayerWeapon
 		{
 			return;
 		}
-		if (getProgress() < 0)
+		if (!restaurant && getProgress() < 1)
 		{
 			MusicSoundController.playSound(GameController.instance.commonLibrary.globalSound.failTap, 1);
 			return;

@@ -52,8 +52,8 @@ public class Minigun : PlayerWeapon
 		uiRoot.SetActive(true);
 		crosshair.localPosition = crosshairPosition + new Vector3(0, -50, 0);
 		startingTween = crosshair.DOLocalMove(crosshairPosition, 0.5f).SetEase(Ease.OutBounce);
-		startSound.volume *= MusicSoundController.soundVolume;
-		fireSound.volume *= MusicSoundController.soundVolume;
+		startSound.volume = MusicSoundController.soundVolume;
+		fireSound.volume = MusicSoundController.soundVolume;
 		touchList.Clear();
 	}
 	public override void deactivite()

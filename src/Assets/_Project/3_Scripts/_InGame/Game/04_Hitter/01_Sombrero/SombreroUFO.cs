@@ -87,7 +87,7 @@ public class SombreroUFO : MonoBehaviour, IHittable
 
             if (attackingTarget)
             {
-                StartCoroutine(doAttack(attackingTarget));
+                StartCoroutine("doAttack", attackingTarget);
             }
         }
     }
