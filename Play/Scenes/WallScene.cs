@@ -33,7 +33,9 @@ namespace Play
 
 			game.upperPanel.happinessBar.gameObject.SetActive(false);
 			var bar = Common.Ui<WallBar>("wallBar", game.upperPanel.transform, 0, 10, 400, 30);
-			Common.Image("wallBarBack", bar.transform, 0, 0, 400, 30);
+			bar.barBack = (RectTransform)Common.Image("wallBarBack", bar.transform, 0, 0, 400, 30).transform;
+			bar.icon = Common.Image("wallIcon", bar.transform, 200, 0, 40, 40);
+			bar.icons = new[] { Resources.Load<Sprite>("ui/wall") };
 			bar.barFront = (RectTransform)Common.Image("wallBarFront", bar.transform, -200, 0, 400, 30).transform;
 			bar.barFront.pivot = new Vector2(0, 0.5f);
 			bar.reducingEffect = Common.Ui<RawImage>("wallReducing", bar.transform, 0, 0, 400, 30);

@@ -10,8 +10,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static void SetInt(string key, int value) { PlayerPrefs.SetInt(key, value); }
 		public static string GetString(string key, string defaultValue = "") { return PlayerPrefs.GetString(key, defaultValue); }
 		public static void SetString(string key, string value) { PlayerPrefs.SetString(key, value); }
-		public static bool GetBool(string key, bool defaultValue = false) { return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0; }
-		public static void SetBool(string key, bool value) { PlayerPrefs.SetInt(key, value ? 1 : 0); }
 		public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
 	}
 }

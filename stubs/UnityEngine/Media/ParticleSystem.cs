@@ -85,7 +85,6 @@ namespace UnityEngine
 			readonly ParticleSystem ps;
 			internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
 			public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
-			public MinMaxCurve rateOverTime { get { return ps.rate; } set { ps.rate = value; } }
 		}
 
 		public struct ShapeModule

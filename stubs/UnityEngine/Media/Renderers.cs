@@ -153,8 +153,8 @@ namespace UnityEngine
 
 	public struct BoneWeight
 	{
-		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-		public float weight0, weight1, weight2, weight3;
+		public int boneIndex0, boneIndex1, boneIndex2;
+		public float weight0, weight1, weight2;
 	}
 
 	public sealed class Mesh : Object

@@ -76,7 +76,6 @@ namespace UnityEngine
 
 		public bool isDone { get { Settle(); return done; } }
 		public string error { get { Settle(); return failure; } }
-		public byte[] bytes { get { Settle(); return data ?? new byte[0]; } }
 		public string text
 		{
 			get

@@ -20,7 +20,6 @@ namespace UnityEngine.Events
 		// The scene builders' way to put a call into the event as a scene file would.
 		public void AddPersistentListener(UnityAction call) { persistentCalls.Add(call); }
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void RemoveAllListeners() { calls.Clear(); }
 
 		public void Invoke()
