@@ -20,7 +20,6 @@ namespace Play
 			RegisterWall();
 			RegisterEmu();
 			RegisterGameOver();
-			if (EngineLoop.SceneOrder.Count == 0) Register("empty", () => Common.Camera());
 		}
 
 		static partial void RegisterCommonPrefabs();
