@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop (Unity is not available here). The start program (Play) drives it: it registers
-// scene builders and prefabs, then steps frames at a fixed step. Each frame: time, input, Start, FixedUpdate and
+// scene builders and prefabs, then steps frames at a fixed step. Each frame: time, input, Start,
 // physics, Update, coroutines, animation/tweens/audio, LateUpdate, end-of-frame coroutines, destruction,
 // scene loads. A behaviour made after this frame's Start pass gets its Update and LateUpdate from the next frame on.
 using System;
