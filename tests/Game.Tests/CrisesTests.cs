@@ -20,6 +20,7 @@ public class CrisesTests : IDisposable
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"skipTutor\":1,\"weaponSelected\":\"" + weapons + "\"" + string.Concat(Names.Select(c => ",\"tutor_" + c + "\":1")) + "}");
 		EngineLoop.FixedStep = 0.1f;
+		EngineLoop.Reset();
 		EngineLoop.Output = log.Add;
 		Play.Game.Start(scene, 1, dir, false);
 		game = GameController.instance;

@@ -22,6 +22,7 @@ public class GameOverTests : IDisposable
 		TempData.current.timeRecord = 65;
 		TempData.current.crisisFixedRecord = 3;
 		TempData.current.tapRecord = 2;
+		EngineLoop.Reset();
 		EngineLoop.Output = output.Add;
 		global::Play.Game.Start(scene, 1, data, false);
 		var shown = new HashSet<string>();

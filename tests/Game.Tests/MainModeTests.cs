@@ -147,17 +147,25 @@ public class MainModeTests : IDisposable
 		Assert.True(MainData.didShowTutor(crisis.name));
 	}
 
+	// Coins spawned often, tapped where nothing is in front of them and above the weapon bar, which takes the taps below it.
+	static bool InSight(Coin c)
+	{
+		var screen = Screen(c.transform, 0);
+		return screen.y > 150 && Physics.Raycast(Camera.main.ScreenPointToRay(screen), out RaycastHit hit) && hit.collider.GetComponentInParent<Coin>() == c;
+	}
+
 	[Fact]
 	public void CoinsAndPiggyBanksAreCollectedByTapping()
 	{
 		Start();
 		var spawner = UnityEngine.Object.FindObjectOfType<CoinSpawnModule>();
+		spawner.coinTime = 0.25f;
 		for (int i = 0; i < 2; i++)
 		{
 			if (i == 1) spawner.piggyChance = 1;
 			int before = TempData.current.coinRecord;
 			Coin coin = null;
-			for (int s = 0; s < 40 && !coin; s++) { Run(1); coin = Coin.list.FirstOrDefault(c => c.transform.position.z < -40 && c.coinEarn == (i == 0 ? 1 : 10)); }
+			for (int s = 0; s < 40 && !coin; s++) { Run(1); coin = Coin.list.FirstOrDefault(c => InSight(c) && c.coinEarn == (i == 0 ? 1 : 10)); }
 			Assert.Equal(i == 0 ? 1 : 10, coin.coinEarn);
 			TapOn(coin, 1, 0);
 			Assert.False(coin);

@@ -221,6 +221,7 @@ namespace UnityEngine
 			Time.ResetClock();
 			SceneManagement.SceneManager.ResetScenes();
 			Resources.ClearCache();
+			Input.Reset(); EventSystems.EventSystem.Reset(); ParticleSystem.ResetRandom();
 		}
 	}
 

@@ -103,6 +103,7 @@ namespace UnityEngine
 			keysDown.Clear(); keysDown.UnionWith(keysQueued); keysQueued.Clear();
 		}
 		static bool lastHeld, downNow;
+		internal static void Reset() { held = lastHeld = downNow = false; mousePosition = Vector3.zero; keysQueued.Clear(); keysDown.Clear(); }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && downNow; }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }

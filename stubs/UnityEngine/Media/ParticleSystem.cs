@@ -111,7 +111,8 @@ namespace UnityEngine
 		[NonSerialized] bool playing, emitting;
 		[NonSerialized] float clock, toEmit;
 		[NonSerialized] int lastSeenFrame = -1, touchFrame = -1;
-		static readonly System.Random rng = new System.Random(7);
+		static System.Random rng = new System.Random(7);
+		internal static void ResetRandom() { rng = new System.Random(7); }
 
 		public MainModule main { get { return new MainModule(this); } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }

@@ -44,6 +44,7 @@ namespace UnityEngine.EventSystems
 		public int pixelDragThreshold = 10;
 
 		static PointerEventData press;
+		internal static void Reset() { press = null; }
 
 		public static EventSystem current { get { return EngineLoop.Live<EventSystem>().FirstOrDefault(e => e.enabled); } }
 
