@@ -147,7 +147,7 @@ public class EmuTests : IDisposable
 	}
 
 	[Fact]
-	public void OpeningUnlocksTheEmusSpeaksItsLinesAndPlaysItsThreeShots()
+	public void OpeningUnlocksTheEmusSpeaksItsLinesPlaysItsThreeShotsAndGoesOnToTheEmuWar()
 	{
 		Start("emu_opening");
 		var opening = UnityEngine.Object.FindObjectOfType<EmuOpeningController>();
@@ -162,8 +162,13 @@ public class EmuTests : IDisposable
 		Assert.Equal("", opening.subtitle.text);
 		Assert.True(opening.shot2.gameObject.activeSelf && !opening.shot1.gameObject.activeSelf);
 		Assert.True(Vector3.Distance(opening.shot1Pos2, opening.shot1.transform.position) < 0.01f);
-		Run(40);
+		Assert.True(opening.flashback.gameObject.activeSelf && opening.flashbackPic.Contains(opening.flashback.sprite));
+		Run(32);
 		Assert.True(opening.shot3.gameObject.activeSelf && !opening.shot2.gameObject.activeSelf);
 		Assert.True(Vector3.Distance(opening.shot3Pos2, opening.shot3.transform.position) < 0.01f);
+		Assert.True(opening.logo.activeSelf && opening.unlockText.activeSelf);
+		RunUntil(() => SceneManager.GetActiveScene().name == "emu", 10);
+		Assert.False(opening);
+		Assert.IsType<EmuGameController>(GameController.instance);
 	}
 }

@@ -51,11 +51,17 @@ public class EmuOpeningController : MonoBehaviour
         shot2.gameObject.SetActive(true);
         shot2.transform.position = shot2Pos1;
         shot2.transform.DOMove(shot2Pos2, 20).SetEase(Ease.Linear);
+        StartCoroutine("doFlashback");
         yield return new WaitForSeconds(20);
         shot2.gameObject.SetActive(false);
         shot3.gameObject.SetActive(true);
         shot3.transform.position = shot3Pos1;
         shot3.transform.DOMove(shot3Pos2, 20).SetEase(Ease.Linear);
+        yield return new WaitForSeconds(20);
+        logo.SetActive(true);
+        unlockText.SetActive(true);
+        yield return new WaitForSeconds(3);
+        SceneTransition.LoadSceneWithTransition(mainScene);
     }
 
     IEnumerator speak()
