@@ -1,4 +1,4 @@
-// The main mode's scene ("main") and what every game mode's scene holds (MainScene.Shared): the planet, the main camera
+// The main mode's scene ("MainScene") and what every game mode's scene holds (MainScene.Shared): the planet, the main camera
 // with its orbit control and camera set, the HUD (drag area wired to the camera as the scene file did, upper panel,
 // speech bubbles, crisis icons, comic, pause, losing alert, game-over screen, weapon bar), the health-bar, coin and
 // country-ball prefabs and the shared sounds, around the mode's own GameController. Art is blank.
@@ -12,7 +12,7 @@ namespace Play
 {
 	public static partial class Scenes
 	{
-		static partial void RegisterMain() { Register("main", MainScene.Build); }
+		static partial void RegisterMain() { Register("MainScene", MainScene.Build); }
 	}
 
 	public static class MainScene

@@ -138,7 +138,7 @@ namespace Play
 			game.unlockBlockButton = Common.Button("UnlockMode", unlock.transform, game.onEpisodeUnlock, 270, 0, 140, 60);
 			game.gameEpisodes = new[]
 			{
-				Episode("World Peace", "main", "", 0, set, ui, new Color(0.3f, 0.5f, 0.8f)),
+				Episode("World Peace", "MainScene", "", 0, set, ui, new Color(0.3f, 0.5f, 0.8f)),
 				Episode("The Great Wall", "wall", "wall_opening", 500, set, ui, new Color(0.8f, 0.6f, 0.3f)),
 				Episode("The Emu War", "emu", "emu_opening", 800, set, ui, new Color(0.8f, 0.4f, 0.2f)),
 				Episode("Sandbox", "test", "", 0, set, ui, Color.gray),

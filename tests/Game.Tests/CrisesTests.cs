@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The crises (C1–C9) spawned by the sandbox's buttons and the main mode's waves, and the sandbox itself (G4), through
-// Play's "test" and "main" scenes and scripted input.
+// Play's "test" and "MainScene" scenes and scripted input.
 public class CrisesTests : IDisposable
 {
 	static readonly string[] Names = { "alien", "bomb_vest", "cyclone", "enemy_nuke", "kaiju", "littering", "oil_pollution", "rioter", "zombie_apocalypse" };
@@ -110,7 +110,7 @@ public class CrisesTests : IDisposable
 	[InlineData("zombie_apocalypse")]
 	public void MainModeWavesSpawnEachCrisisWithItsIconAndDrain(string crisis)
 	{
-		Start("main");
+		Start("MainScene");
 		var main = (MainGameController)game;
 		main.crisises = new[] { Resources.Load<CrisisData>("crisis/" + crisis) };
 		main.gameSetting.startSpawnPower = main.crisises[0].level; // one of it in the first wave

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The main mode and what every mode shares (G0, G1, S3), through Play's "main" scene and scripted input.
+// The main mode and what every mode shares (G0, G1, S3), through Play's "MainScene" scene and scripted input.
 public class MainModeTests : IDisposable
 {
 	// A profile past the tutorials, the finger first, as the menu leaves it.
@@ -23,7 +23,7 @@ public class MainModeTests : IDisposable
 		Directory.CreateDirectory(dir);
 		if (fresh) File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{" + (prefs ?? Played) + "}");
 		EngineLoop.FixedStep = step;
-		Play.Game.Start("main", 1, dir, false);
+		Play.Game.Start("MainScene", 1, dir, false);
 		return game = (MainGameController)GameController.instance;
 	}
 

@@ -98,7 +98,7 @@ public class MenuTests : IDisposable
 		Assert.False(Find<Button>("Play").interactable);
 		Assert.Empty(MainData.unlockedGameModes);
 		Run(1.5f, "0.1 click EpisodeLast; 0.2 click Play");
-		Assert.Equal("main", SceneManager.GetActiveScene().name);
+		Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
@@ -229,6 +229,6 @@ public class MenuTests : IDisposable
 		Assert.Equal(MainData.weaponList.Count, MainData.weaponUnlockedList.Count);
 		Assert.Equal(MainData.decorationAllList.Count, MainData.decorationUnlockedList.Count);
 		Assert.Equal(MainData.countryList.Count + MainData.countryExtraList.Count, MainData.countryUnlockedList.Count);
-		Assert.Equal(new[] { "main", "wall", "emu", "test" }, MainData.unlockedGameModes);
+		Assert.Equal(new[] { "MainScene", "wall", "emu", "test" }, MainData.unlockedGameModes);
 	}
 }

@@ -31,8 +31,10 @@ public class WallTests : IDisposable
 	static void Until(Func<bool> done, float max) { for (float t = 0; t < max && !done(); t += 0.1f) Run(0.1f); }
 	static CountryBall Immigrant(bool money) { return ImmigrantBehaviour.list.Single(i => i.money == money).GetComponentInParent<CountryBall>(); }
 
-	[Fact]
-	public void OpeningPlaysItsSequenceAndHandsOverToTheWall()
+	[Theory]
+	[InlineData("homeButton", "wall")]
+	[InlineData("retryButton", "MainScene")]
+	public void OpeningPlaysItsSequenceAndHandsOverToTheWallOrTheMainMode(string button, string scene)
 	{
 		var controller = Start<GameController>("wall_opening");
 		var opening = UnityEngine.Object.FindObjectOfType<WallOpeningController>();
@@ -51,9 +53,10 @@ public class WallTests : IDisposable
 		Assert.Equal(new Vector3(0, -6, 16.5f), opening.car.position);
 		Assert.True(opening.endPage.activeSelf && controller.retryPage.mainPage.activeInHierarchy);
 		Assert.Contains(BonusScoreType.wallOpening, MainData.bonusScores);
-		Run(1.5f, Time.unscaledTime.ToString(CultureInfo.InvariantCulture) + " click homeButton");
-		Assert.Equal("wall", SceneManager.GetActiveScene().name);
-		Assert.True(MainData.wallOpened && !InputHandler.HITBOX.enabled);
+		Run(1.5f, Time.unscaledTime.ToString(CultureInfo.InvariantCulture) + " click " + button);
+		Assert.Equal(scene, SceneManager.GetActiveScene().name);
+		Assert.IsType(scene == "wall" ? typeof(WallGameController) : typeof(MainGameController), GameController.instance);
+		Assert.True(MainData.wallOpened == (scene == "wall") && !InputHandler.HITBOX.enabled);
 	}
 
 	[Fact]

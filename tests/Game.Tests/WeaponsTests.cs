@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The seventeen weapons (W1-W17) in the main mode, each on its own input, through Play's "main" scene.
+// The seventeen weapons (W1-W17) in the main mode, each on its own input, through Play's "MainScene" scene.
 public class WeaponsTests : IDisposable
 {
 	public void Dispose() { EngineLoop.FixedStep = 1 / 30f; }
@@ -15,13 +15,13 @@ public class WeaponsTests : IDisposable
 		"oil_pollution", "rioter", "zombie_apocalypse" }.Select(c => ",\"tutor_" + c + "\":1"));
 	static MainGameController game;
 
-	// "main" past the tutorials with these weapons selected (the first in hand) and only these crises in its waves.
+	// "MainScene" past the tutorials with these weapons selected (the first in hand) and only these crises in its waves.
 	static T Start<T>(string weapons, string more = "", params string[] crises) where T : PlayerWeapon
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "weapons-" + Guid.NewGuid());
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"skipTutor\":1,\"weaponSelected\":\"" + weapons + "\"" + Played + more + "}");
-		Play.Game.Start("main", 1, dir, false);
+		Play.Game.Start("MainScene", 1, dir, false);
 		game = (MainGameController)GameController.instance;
 		game.crisises = crises.Select(c => Resources.Load<CrisisData>("crisis/" + c)).ToArray();
 		EngineLoop.Step();

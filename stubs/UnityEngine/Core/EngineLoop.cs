@@ -152,7 +152,7 @@ namespace UnityEngine
 
 		internal static void BuildScene(string scene)
 		{
-			if (!SceneBuilders.TryGetValue(scene, out Action builder)) { Debug.LogError("Scene '" + scene + "' couldn't be loaded because it has not been added to the build settings"); return; }
+			Action builder = SceneBuilders[scene];
 			Print("scene loaded: " + scene);
 			buildingScene = scene;
 			try { Build(builder); }

@@ -163,8 +163,10 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetActiveScene() { return new Scene { name = activeSceneName }; }
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { LoadSceneAsync(sceneName, mode); }
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(EngineLoop.SceneOrder[sceneBuildIndex], mode); }
+		// An unknown scene is refused at once, as Unity does: the error is logged, null is returned, the current scene stays.
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
 		{
+			if (!EngineLoop.SceneBuilders.ContainsKey(sceneName)) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings"); return null; }
 			var op = new AsyncOperation();
 			loads.Add((sceneName, mode, op));
 			return op;

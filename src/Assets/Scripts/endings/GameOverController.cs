@@ -56,7 +56,7 @@ public class GameOverController : MonoBehaviour
 	public void onRetryTap()
 	{
 		string mode = MainData.settingData.selectedGameMode;
-		SceneTransition.LoadSceneWithTransition(string.IsNullOrEmpty(mode) ? "main" : mode);
+		SceneTransition.LoadSceneWithTransition(string.IsNullOrEmpty(mode) ? "MainScene" : mode);
 	}
 
 	public void onHomeTap()
