@@ -43,6 +43,8 @@ namespace Play
 			menu.musicList = new[] { Common.Sound("menu_theme_1", 90), Common.Sound("menu_theme_2", 90) };
 			RectTransform baseUI = Common.Canvas("BaseUI", 1);
 			menu.baseUI = baseUI.GetComponent<Canvas>();
+			menu.baseUI.renderMode = RenderMode.ScreenSpaceCamera;
+			menu.baseUI.worldCamera = uiCamera;
 			baseUI.gameObject.AddComponent<AddButtonSound>().sound = Common.Sound("button", 0.2f);
 			var scroll = Common.Image("Scroll", baseUI, 0, 0, 1280, 720, true).gameObject.AddComponent<ScrollRect>();
 			scroll.horizontal = false;
@@ -68,6 +70,9 @@ namespace Play
 				Camera camera = Common.Add<Camera>("camera", page.transform, new Vector3(0, 0, -10));
 				page.moveObject = new[] { new MenuPage.MoveObject { target = set, positionWhenTop = new Vector3(0, 2, 0), positionWhenBottom = new Vector3(0, -2, 0) } };
 				page.uiCanvas = uis[i] = Common.Canvas(pages[i] + "UI", 2);
+				Canvas pageCanvas = page.uiCanvas.GetComponent<Canvas>();
+				pageCanvas.renderMode = RenderMode.ScreenSpaceCamera;
+				pageCanvas.worldCamera = camera;
 				page.uiCanvas.gameObject.AddComponent<CanvasGroup>();
 				page.uiCanvas.gameObject.AddComponent<AddButtonSound>().sound = Common.Sound("button", 0.2f);
 				Common.Button("Back", page.uiCanvas, menu.onBackTap, -560, 310, 120, 60);

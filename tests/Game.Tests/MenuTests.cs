@@ -61,14 +61,18 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void PageButtonZoomsInAndBackEscapeOrMenuKeyMove()
 	{
-		Start("\"newsNotificationDate\":\"" + seen + "\"");
-		Run(1.5f, "0.1 click AchievementsButton");
+		Start("\"skipTutor\":1,\"newsNotificationDate\":\"" + seen + "\"");
+		Vector3 button = GameObject.Find("GameButton").transform.position, back = GameObject.Find("SettingsUI").transform.Find("Back").position;
+		Run(1.5f, FormattableString.Invariant($"0.1 tap {button.x} {button.y}")); // a touch: the base menu is in front of the hidden pages
+		Assert.True(Printed("menu_in {name=GamePage}"));
 		Assert.Null(GameObject.Find("BaseUI"));
-		Assert.Equal(1, Find<CanvasGroup>("AchievementsUI").alpha, 2);
+		Assert.Equal(1, Find<CanvasGroup>("GameUI").alpha, 2);
+		Assert.Equal(SettingData.ControlType.AxisBased, MainData.settingData.controlType);
+		Assert.False(MainData.settingData.disableCensorship);
 		Run(1.5f, "0.1 key Escape");
 		Assert.NotNull(GameObject.Find("BaseUI"));
-		Assert.Equal(0, Find<CanvasGroup>("AchievementsUI").alpha, 2);
-		Run(1.5f, "0.1 key Menu; 1.3 click Back");
+		Assert.Equal(0, Find<CanvasGroup>("GameUI").alpha, 2);
+		Run(1.5f, FormattableString.Invariant($"0.1 key Menu; 1.3 tap {back.x} {back.y}"));
 		Assert.True(Printed("menu_in {name=SettingsPage}"));
 		Assert.False(Printed("application quit"));
 		Run(1.2f);

@@ -192,7 +192,8 @@ namespace UnityEngine.EventSystems
 			return null;
 		}
 
-		// Overlay canvases over the others, then sorting order, then hierarchy order (later is drawn on top).
+		// Overlay canvases over the others, then the canvas camera's depth, then sorting order, then hierarchy order
+		// (later is drawn on top).
 		static List<int> SortKey(Graphic g, Canvas canvas, List<GameObject> roots)
 		{
 			var path = new List<int>();
@@ -200,7 +201,9 @@ namespace UnityEngine.EventSystems
 			for (; t.parent != null; t = t.parent) path.Insert(0, t.GetSiblingIndex());
 			path.Insert(0, roots.IndexOf(t.gameObject));
 			path.Insert(0, canvas.sortingOrder);
-			path.Insert(0, canvas.EventCamera == null ? 1 : 0);
+			Camera cam = canvas.EventCamera;
+			path.Insert(0, cam == null ? 0 : (int)cam.depth);
+			path.Insert(0, cam == null ? 1 : 0);
 			return path;
 		}
 
@@ -211,14 +214,16 @@ namespace UnityEngine.EventSystems
 			return a.Count.CompareTo(b.Count);
 		}
 
-		// A RectTransform's corners in screen pixels (world units are pixels on an overlay canvas).
+		// A RectTransform's corners in screen pixels (world units are pixels on a screen-space canvas, which Unity lays
+		// over its camera's view).
 		internal static Vector3[] ScreenCorners(RectTransform rt)
 		{
 			var corners = new Vector3[4];
 			rt.GetWorldCorners(corners);
 			Canvas canvas = rt.GetComponentInParent<Canvas>();
-			Camera cam = canvas == null ? null : canvas.EventCamera;
-			if (cam == null) return canvas != null && canvas.renderMode == RenderMode.WorldSpace ? null : corners;
+			if (canvas == null || canvas.renderMode != RenderMode.WorldSpace) return corners;
+			Camera cam = canvas.EventCamera;
+			if (cam == null) return null;
 			for (int i = 0; i < 4; i++) corners[i] = cam.WorldToScreenPoint(corners[i]);
 			return corners;
 		}
