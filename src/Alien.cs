@@ -80,7 +80,7 @@ public class Alien : MonoBehaviour, IHittable {
 		}
 		innocents.Sort((x, y) => ((float) x[1]).CompareTo(y[1]));
 
-		CountryBall target = innocents.Count > 0 ? innocents[Mathf.Min(UnityEngine.Random.Range(2, 6), innocents.Count - 1)][0] as CountryBall : null;
+		CountryBall target = innocents[UnityEngine.Random.Range(2, 6)][0] as CountryBall;
 		int counter = 0;
 		float time = 0;
 

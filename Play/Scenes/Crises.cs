@@ -36,7 +36,6 @@ namespace Play
 				n.gameObject.AddComponent<MeshRenderer>();
 				n.throwAnimation = Common.Clip("throw_nuke", 0.8f); // released at its end (an "animationMessage" event would loop back through an AdditionalAI on the ball)
 				n.explosionSource = Effect("enemyNukeExplosion");
-				n.depress = 0.05f;
 			});
 			Crisis<Cyclone>("cyclone", c =>
 			{

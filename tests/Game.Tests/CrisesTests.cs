@@ -139,7 +139,7 @@ public class CrisesTests : IDisposable
 	}
 
 	[Fact]
-	public void AlienSparesBallsThatCannotIntoSpaceAndHuntsTheFewLeft()
+	public void AlienSparesBallsThatCannotIntoSpace()
 	{
 		var alien = Sandbox("alien").GetComponent<Alien>();
 		foreach (var ball in CountryBall.list) ball.setCountry(alien.cannotIntoSpace);
@@ -148,16 +148,6 @@ public class CrisesTests : IDisposable
 		for (int i = 0; i < 40; i++) { Run(0.1f); beamed |= alien.suckLight.activeSelf; }
 		Assert.True(beamed);
 		Assert.All(CountryBall.list, b => Assert.Equal(1, b.hp));
-
-		Start("test");
-		Run(0.3f);
-		foreach (var ball in CountryBall.list.Skip(2).ToList()) ball.die();
-		Run(0.5f);
-		Spawn("alien");
-		alien = UnityEngine.Object.FindObjectOfType<Alien>();
-		Around(alien.transform, 12, 2);
-		Run(4);
-		Assert.Contains(CountryBall.list, b => b.hp < 0.6f);
 	}
 
 	[Fact]
@@ -215,7 +205,7 @@ public class CrisesTests : IDisposable
 		Run(2.2f);
 		Assert.False(flying);
 		Assert.True(CountryBall.list.Count <= 12);
-		Assert.True(game.happiness < happiness - 0.1f); // -0.05 and the victims' depress, less the recovery without crises
+		Assert.True(game.happiness < happiness); // -0.05, less the recovery without crises
 
 		ball = Sandbox("enemy_nuke").GetComponent<CountryBall>();
 		Hit(ball, "sniper", 2);

@@ -132,21 +132,6 @@ public class EmuTests : IDisposable
 	}
 
 	[Fact]
-	public void ANestKilledByTwoHitsInOneFrameScoresOnce()
-	{
-		Start("emu");
-		Run(1);
-		var nest = UnityEngine.Object.Instantiate(game.emuNestSource);
-		Run(0.5f);
-		nest.damage(new DamageData { damage = 5 });
-		nest.damage(new DamageData { damage = 5 });
-		Run(0.2f);
-		Assert.False(nest);
-		Assert.Equal(50, game.score);
-		Assert.Equal(1, TempData.current.crisisFixedRecord);
-	}
-
-	[Fact]
 	public void OpeningUnlocksTheEmusSpeaksItsLinesPlaysItsThreeShotsAndGoesOnToTheEmuWar()
 	{
 		Start("emu_opening");

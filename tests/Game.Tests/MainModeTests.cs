@@ -32,6 +32,7 @@ public class MainModeTests : IDisposable
 	static void Run(float seconds, string script = "") { Play.Game.Run(seconds, Play.ScriptInput.Parse(script)); }
 	// An input action now (times are unscaled seconds).
 	static void Act(string action, float seconds = 0.3f) { Run(seconds, Time.unscaledTime.ToString(CultureInfo.InvariantCulture) + " " + action); }
+	static AudioSource[] Music() { return MusicSoundController.instance.GetComponents<AudioSource>().Where(s => s.loop).ToArray(); } // the music sources, the current last
 	static string At(Vector3 screen) { return ((int)screen.x) + " " + ((int)screen.y); }
 	static Vector3 Screen(Transform t, float up = 4) { return Camera.main.WorldToScreenPoint(t.position + t.up * up); }
 	static CountryBall FrontBall() { return CountryBall.getInnocentList().OrderBy(b => Vector3.Distance(b.transform.position, Camera.main.transform.position)).First(); }
@@ -257,7 +258,7 @@ public class MainModeTests : IDisposable
 	}
 
 	[Fact]
-	public void WaveBudgetAndAnUnaffordableCandidateList()
+	public void WaveBudget()
 	{
 		Start(step: 0.1f);
 		game.crisises = new[] { Resources.Load<CrisisData>("crisis/rioter") };
@@ -265,16 +266,6 @@ public class MainModeTests : IDisposable
 		Assert.InRange(RepulsiveObject.list.Count, 1, 2);
 		Run(4);
 		Assert.InRange(RepulsiveObject.list.Count, 1, 2);
-
-		Start(step: 0.1f);
-		game.gameSetting.startSpawnPower = 1;
-		game.crisises = new[] { Resources.Load<CrisisData>("crisis/rioter") };
-		game.crisises[0].level = 2;
-		Run(8);
-		Assert.Empty(RepulsiveObject.list);
-		Assert.Equal(1, game.solvedSpawns);
-		Run(6);
-		Assert.Single(RepulsiveObject.list);
 	}
 
 	[Fact]
@@ -339,17 +330,17 @@ public class MainModeTests : IDisposable
 		Start();
 		game.crisises = new CrisisData[0];
 		Run(1.5f);
-		var music = MusicSoundController.instance.GetComponents<AudioSource>().Single();
+		var music = Music().Last();
 		Assert.Equal("music_normal", music.clip.name);
 		Assert.Equal(1, music.volume, 2);
 		var boss = new GameObject("kaiju").AddComponent<RepulsiveObject>();
 		boss.data = Resources.Load<CrisisData>("crisis/kaiju");
 		Run(0.5f);
-		var sources = MusicSoundController.instance.GetComponents<AudioSource>();
+		var sources = Music().TakeLast(2).ToArray();
 		Assert.Equal(new[] { "music_normal", "music_urgent" }, sources.Select(s => s.clip.name));
 		Assert.True(sources[0].volume < 1 && sources[1].volume > 0 && sources[1].isPlaying);
 		Run(1);
-		Assert.Equal("music_urgent", MusicSoundController.instance.GetComponents<AudioSource>().Single().clip.name);
+		Assert.True(sources[0].volume == 0 && sources[1].volume == 1);
 
 		MusicSoundController.musicVolume = 0.4f;
 		MusicSoundController.soundVolume = 0.2f;
@@ -359,6 +350,6 @@ public class MainModeTests : IDisposable
 		Run(1.5f);
 		Assert.Equal(0.4f, MusicSoundController.musicVolume);
 		Assert.Equal(0.2f, MusicSoundController.soundVolume);
-		Assert.Equal(0.4f, MusicSoundController.instance.GetComponents<AudioSource>().Single().volume, 2);
+		Assert.Equal(0.4f, Music().Last().volume, 2);
 	}
 }

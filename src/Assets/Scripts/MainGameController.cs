@@ -401,7 +401,6 @@ public class MainGameController : GameController {
                         list.Add(new int[] { i, 1 });
                     }
                 }
-                if (list.Count == 0) break;
 
                 int[] pick = list[Random.Range(0, list.Count)];
                 var currentCrisis = candidate[pick[0]];

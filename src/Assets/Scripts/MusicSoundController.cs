@@ -66,7 +66,6 @@ public class MusicSoundController {
 			if(currentMusic) {
 				DOTween.Kill(currentMusic);
 				currentMusic.DOFade(0, currentMusic.volume);
-				GameObject.Destroy(currentMusic, currentMusic.volume);
 			}
 			AudioSource source = instance.AddComponent<AudioSource>();
 			source.volume = 0;

@@ -37,7 +37,7 @@ public class EnemyNuke : AdditionalAI
 
 	private bool spoken = false;
 
-	public float depress;
+	private float depress;
 
 	// Update is called once per frame
 	private void Update()
