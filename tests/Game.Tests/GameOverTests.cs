@@ -50,7 +50,7 @@ public class GameOverTests : IDisposable
 	[Fact]
 	public void EveryReasonPlaysItsEndingThenTheResultAndKeepsTheTotals()
 	{
-		var expected = new[] { ("BurnEnding", "burn_ios"), ("BurnEnding", "burn_ios"), ("SanctionEnding", "sanction"), ("VaultEnding", "vault"),
+		var expected = new[] { ("BurnEnding", "burn"), ("BurnEnding", "burn"), ("SanctionEnding", "sanction"), ("VaultEnding", "vault"),
 			("ObesityEnding", "obesity"), ("EmuEnding", "emu"), ("NoWallEnding", "no_wall"), ("KillUsaEnding", "kill_usa") };
 		foreach (MainData.GameOverType reason in Enum.GetValues(typeof(MainData.GameOverType)))
 		{
