@@ -1,5 +1,5 @@
 // Stand-in for Anti-Cheat Toolkit's ObscuredPrefs (the library is not available here): saved values kept in
-// UnityEngine.PlayerPrefs under the same key, without the encryption; a bool is kept as the int 1 or 0.
+// UnityEngine.PlayerPrefs under the same key, without the encryption.
 using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
@@ -8,8 +8,5 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		public static int GetInt(string key, int defaultValue = 0) { return PlayerPrefs.GetInt(key, defaultValue); }
 		public static void SetInt(string key, int value) { PlayerPrefs.SetInt(key, value); }
-		public static string GetString(string key, string defaultValue = "") { return PlayerPrefs.GetString(key, defaultValue); }
-		public static void SetString(string key, string value) { PlayerPrefs.SetString(key, value); }
-		public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
 	}
 }

@@ -68,7 +68,6 @@ namespace UnityEngine
 			return c;
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in coroutines.Where(c => c.Runs(routine)).ToList()) c.Stop(); }
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in coroutines.Where(c => c.methodName == methodName).ToList()) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToList()) c.Stop(); }
 
@@ -108,7 +107,6 @@ namespace UnityEngine
 		internal bool atEndOfFrame;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
-		internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 		internal void Stop() { finished = true; stack.Clear(); owner.coroutines.Remove(this); }
 
 		internal bool Ready(bool endOfFrame)

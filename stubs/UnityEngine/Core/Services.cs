@@ -19,8 +19,8 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0) { }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
-	public enum SystemLanguage { English, ChineseTraditional, ChineseSimplified, Chinese, Japanese, Unknown }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, LinuxPlayer }
+	public enum SystemLanguage { English }
 
 	public static class Application
 	{
@@ -81,7 +81,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 	}
 
 	public enum KeyCode { None, Space, Escape, Menu, A, D, F, R, S, T }
@@ -140,7 +139,6 @@ namespace UnityEngine
 		public static readonly List<string> layerNames = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "BG", "Objects" };
 		public static int NameToLayer(string layerName) { return layerNames.IndexOf(layerName); }
 		public static int GetMask(params string[] names) { return names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l); }
-		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 	}
 }
@@ -162,7 +160,6 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetActiveScene() { return new Scene { name = activeSceneName }; }
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { LoadSceneAsync(sceneName, mode); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(EngineLoop.SceneOrder[sceneBuildIndex], mode); }
 		// An unknown scene is refused at once, as Unity does: the error is logged, null is returned, the current scene stays.
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
 		{
