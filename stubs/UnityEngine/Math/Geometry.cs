@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Rect, Ray and Bounds (Unity is not available here).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -17,28 +16,17 @@ namespace UnityEngine
         public float y { get => m_YMin; set => m_YMin = value; }
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
         public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
-        public Vector2 center
-        {
-            get => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-            set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-        }
         public float xMin { get => m_XMin; set { float oldxmax = xMax; m_XMin = value; m_Width = oldxmax - m_XMin; } }
         public float yMin { get => m_YMin; set { float oldymax = yMax; m_YMin = value; m_Height = oldymax - m_YMin; } }
         public float xMax { get => m_Width + m_XMin; set => m_Width = value - m_XMin; }
         public float yMax { get => m_Height + m_YMin; set => m_Height = value - m_YMin; }
 
-        public bool Contains(Vector2 point) =>
-            point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) =>
             point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
         public bool Overlaps(Rect other) =>
             other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture,
-            "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
 
     public struct Ray
@@ -52,8 +40,6 @@ namespace UnityEngine
         public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
 
         public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-
-        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
     public struct Bounds
@@ -81,50 +67,5 @@ namespace UnityEngine
             SetMinMax(new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z)),
                       new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z)));
         }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y &&
-                   point.z >= lo.z && point.z <= hi.z;
-        }
-
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-        // Slab test as in Unity: distance is the entry distance, negative when the ray starts inside.
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            distance = 0f;
-            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            Vector3 p = m_Center - ray.origin, d = ray.direction;
-            for (int i = 0; i < 3; i++)
-            {
-                float pi = i == 0 ? p.x : i == 1 ? p.y : p.z;
-                float ei = i == 0 ? m_Extents.x : i == 1 ? m_Extents.y : m_Extents.z;
-                float di = i == 0 ? d.x : i == 1 ? d.y : d.z;
-                if (di == 0f)
-                {
-                    if (pi + ei < 0f || pi - ei > 0f) return false;
-                    continue;
-                }
-                float f = 1f / di;
-                float t0 = (pi + ei) * f, t1 = (pi - ei) * f;
-                if (t0 > t1) { float tmp = t0; t0 = t1; t1 = tmp; }
-                if (t0 > tmin) tmin = t0;
-                if (t1 < tmax) tmax = t1;
-                if (tmin > tmax || tmax < 0f) return false;
-            }
-            distance = tmin;
-            return true;
-        }
-
-        public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
     }
 }
