@@ -10,16 +10,13 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum WrapMode { Loop = 2, Default = 0 }
 
 	public sealed class AnimationEvent
 	{
 		public float time;
 		public string functionName;
 		public string stringParameter;
-		public float floatParameter;
-		public int intParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public sealed class AnimationClip : Object
@@ -61,14 +58,14 @@ namespace UnityEngine
 		internal void Start() { clock = 0; playing = true; fresh = true; }
 		internal void Rewind() { clock = 0; playing = false; fresh = false; }
 
-		// Moves the clock by dt, firing the events passed on the way (those at 0 on the first step); a Once clip
-		// stops at its end, ClampForever stays at its end, Loop and PingPong go on.
+		// Moves the clock by dt, firing the events passed on the way (those at 0 on the first step); a Loop clip goes
+		// on, any other stops at its end.
 		internal void Advance(Animation owner, float dt)
 		{
 			const float eps = 1e-4f;
 			float len = length;
 			WrapMode mode = clip != null ? clip.wrapMode : WrapMode.Default;
-			bool wraps = (mode == WrapMode.Loop || mode == WrapMode.PingPong) && len > 0;
+			bool wraps = mode == WrapMode.Loop && len > 0;
 			float from = fresh ? -eps : clock, to = clock + dt * Math.Max(speed, 0f);
 			fresh = false;
 			if (!wraps && to >= len - eps) to = len;
@@ -77,21 +74,10 @@ namespace UnityEngine
 			{
 				if (!wraps) FireBetween(owner, from, to, 0);
 				else
-				{
-					float period = mode == WrapMode.PingPong ? 2 * len : len;
-					for (int k = Math.Max(0, (int)Math.Floor(from / period)); k <= (int)Math.Floor(to / period) && playing; k++)
-					{
-						FireBetween(owner, from, to, k * period);
-						if (mode == WrapMode.PingPong)
-							foreach (AnimationEvent e in clip.EventList.OrderByDescending(e => e.time).ToList())
-							{
-								float at = k * period + 2 * len - e.time;
-								if (e.time < len && at > from && at <= to && playing && owner != null) owner.Fire(e);
-							}
-					}
-				}
+					for (int k = Math.Max(0, (int)Math.Floor(from / len)); k <= (int)Math.Floor(to / len) && playing; k++)
+						FireBetween(owner, from, to, k * len);
 			}
-			if (playing && !wraps && mode != WrapMode.ClampForever && clock >= len) Rewind();
+			if (playing && !wraps && clock >= len) Rewind();
 		}
 
 		void FireBetween(Animation owner, float from, float to, float offset)
@@ -180,11 +166,7 @@ namespace UnityEngine
 				{
 					Type t = ps[0].ParameterType;
 					if (t == typeof(string)) arg = e.stringParameter;
-					else if (t == typeof(float)) arg = e.floatParameter;
-					else if (t == typeof(int)) arg = e.intParameter;
 					else if (t == typeof(AnimationEvent)) arg = e;
-					else if (t.IsEnum) arg = Enum.ToObject(t, e.intParameter);
-					else if (t.IsInstanceOfType(e.objectReferenceParameter)) arg = e.objectReferenceParameter;
 				}
 				m.Call(e.functionName, arg);
 			}

@@ -7,7 +7,6 @@ namespace UnityEngine
 	public static class Graphics
 	{
 		// Copies the source pixels (scaled) into dest; the material's shader cannot run here and is not applied.
-		public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat)
 		{
 			if (source == null || dest == null) return;

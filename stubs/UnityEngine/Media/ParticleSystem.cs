@@ -67,17 +67,13 @@ namespace UnityEngine
 		{
 			readonly ParticleSystem ps;
 			internal MainModule(ParticleSystem ps) { this.ps = ps; }
-			public float duration { get { return ps.duration; } set { ps.duration = value; } }
-			public bool loop { get { return ps.looping; } set { ps.looping = value; } }
 			public bool playOnAwake { get { return ps.playOnAwake; } set { ps.playOnAwake = value; } }
 			public MinMaxCurve startLifetime { get { return ps.startLifetimeCurve; } set { ps.startLifetimeCurve = value; } }
 			public MinMaxCurve startSpeed { get { return ps.startSpeedCurve; } set { ps.startSpeedCurve = value; } }
 			public MinMaxCurve startSize { get { return ps.startSizeCurve; } set { ps.startSizeCurve = value; } }
-			public MinMaxGradient startColor { get { return ps.startColorGradient; } set { ps.startColorGradient = value; } }
 			public MinMaxCurve startRotationX { get { return ps.startRotation[0]; } set { ps.startRotation[0] = value; } }
 			public MinMaxCurve startRotationY { get { return ps.startRotation[1]; } set { ps.startRotation[1] = value; } }
 			public MinMaxCurve startRotationZ { get { return ps.startRotation[2]; } set { ps.startRotation[2] = value; } }
-			public int maxParticles { get { return ps.maxCount; } set { ps.maxCount = value; } }
 		}
 
 		public struct EmissionModule

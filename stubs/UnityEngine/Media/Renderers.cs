@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+	public enum ShadowCastingMode { Off = 0, On = 1 }
 }
 
 namespace UnityEngine
@@ -136,25 +136,11 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		[NonSerialized] Mesh ownMesh;
-
-		// The filter's own copy of the shared mesh, made on first use, as Unity does.
-		public Mesh mesh
-		{
-			get
-			{
-				if (sharedMesh == null) sharedMesh = new Mesh();
-				if (sharedMesh != ownMesh) { ownMesh = Object.Instantiate(sharedMesh); ownMesh.name = sharedMesh.name + " Instance"; sharedMesh = ownMesh; }
-				return ownMesh;
-			}
-			set { sharedMesh = ownMesh = value; }
-		}
 	}
 
 	public struct BoneWeight
 	{
-		public int boneIndex0, boneIndex1, boneIndex2;
-		public float weight0, weight1, weight2;
+		public int boneIndex0;
 	}
 
 	public sealed class Mesh : Object

@@ -81,11 +81,7 @@ namespace UnityEngine
 		public void Release() { }
 	}
 
-	public sealed class Sprite : Object
-	{
-		public Texture2D texture { get; internal set; }
-		public Rect rect { get; internal set; }
-	}
+	public sealed class Sprite : Object { }
 
 	// A minimal PNG writer: 8-bit RGBA, no filtering, one zlib-compressed IDAT chunk, rows from the top.
 	internal static class Png
