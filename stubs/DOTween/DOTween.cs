@@ -47,9 +47,6 @@ namespace DG.Tweening
 			return tween;
 		}
 
-		// A tween put into a sequence is driven by the sequence from then on.
-		internal static void Detach(Tween tween) { running.Remove(tween); }
-
 		// Forgets every tween, for a fresh start (meant to be called from EngineLoop.Reset).
 		internal static void Reset() { running.Clear(); }
 
@@ -165,26 +162,20 @@ namespace DG.Tweening
 	// A timeline of parts played one after the other.
 	public sealed class Sequence : Tween
 	{
-		readonly List<(float interval, TweenCallback callback, Tween tween)> parts = new List<(float, TweenCallback, Tween)>();
+		readonly List<(float interval, TweenCallback callback)> parts = new List<(float, TweenCallback)>();
 		int current;
 		float inPart;
 
 		internal Sequence() { ease = Ease.Linear; }
 
-		public Sequence Append(Tween tween)
-		{
-			DOTween.Detach(tween);
-			parts.Add((0, null, tween));
-			return this;
-		}
 		public Sequence AppendInterval(float interval)
 		{
-			parts.Add((interval, null, null));
+			parts.Add((interval, null));
 			return this;
 		}
 		public Sequence AppendCallback(TweenCallback callback)
 		{
-			parts.Add((0, callback, null));
+			parts.Add((0, callback));
 			return this;
 		}
 
@@ -193,17 +184,7 @@ namespace DG.Tweening
 			while (current < parts.Count)
 			{
 				var part = parts[current];
-				if (part.tween != null)
-				{
-					if (part.tween.alive && !part.tween.TargetGone())
-					{
-						float left = part.tween.Advance(dt);
-						if (left < 0) return -1;
-						dt = left;
-					}
-					current++;
-				}
-				else if (part.callback != null)
+				if (part.callback != null)
 				{
 					current++;
 					Callback(part.callback);

@@ -8,13 +8,12 @@ namespace DG.Tweening
 	public enum Ease
 	{
 		Linear,
-		InSine, OutSine, InOutSine,
-		InQuad, OutQuad, InOutQuad,
-		InCubic, OutCubic,
+		InSine,
+		OutQuad,
 		InBack, OutBack,
-		InElastic, OutElastic,
-		InBounce, OutBounce,
-		InCirc, OutCirc
+		OutElastic,
+		OutBounce,
+		OutCirc
 	}
 
 	internal static class EaseMath
@@ -29,20 +28,11 @@ namespace DG.Tweening
 			{
 				case Ease.Linear: return t;
 				case Ease.InSine: return 1 - (float)Math.Cos(t * HalfPi);
-				case Ease.OutSine: return (float)Math.Sin(t * HalfPi);
-				case Ease.InOutSine: return (1 - (float)Math.Cos(t * Math.PI)) / 2;
-				case Ease.InQuad: return t * t;
 				case Ease.OutQuad: return 1 - (1 - t) * (1 - t);
-				case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-				case Ease.InCubic: return t * t * t;
-				case Ease.OutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
 				case Ease.InBack: return t * t * ((Overshoot + 1) * t - Overshoot);
 				case Ease.OutBack: { float u = t - 1; return 1 + u * u * ((Overshoot + 1) * u + Overshoot); }
-				case Ease.InElastic: return 1 - OutElastic(1 - t);
 				case Ease.OutElastic: return OutElastic(t);
-				case Ease.InBounce: return 1 - OutBounce(1 - t);
 				case Ease.OutBounce: return OutBounce(t);
-				case Ease.InCirc: return 1 - (float)Math.Sqrt(Math.Max(0, 1 - t * t));
 				case Ease.OutCirc: return (float)Math.Sqrt(Math.Max(0, 1 - (t - 1) * (t - 1)));
 				default: return t;
 			}

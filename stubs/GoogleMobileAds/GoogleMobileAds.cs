@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-	public enum AdPosition { Top, Bottom }
+	public enum AdPosition { Top }
 
 	public class AdSize
 	{

@@ -123,21 +123,6 @@ namespace UnityEngine.EventSystems
 			return true;
 		}
 
-		// Delivers one event straight to the handlers on the target object.
-		public static bool Send(GameObject target, EventTriggerType type, PointerEventData data)
-		{
-			switch (type)
-			{
-				case EventTriggerType.PointerDown: return Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-				case EventTriggerType.PointerUp: return Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-				case EventTriggerType.PointerClick: return Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-				case EventTriggerType.BeginDrag: return Execute<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
-				case EventTriggerType.Drag: return Execute<IDragHandler>(target, h => h.OnDrag(data));
-				case EventTriggerType.EndDrag: return Execute<IEndDragHandler>(target, h => h.OnEndDrag(data));
-			}
-			return false;
-		}
-
 		static bool Receives(Component c) { return !(c is Behaviour b) || b.isActiveAndEnabled; }
 
 		static GameObject HandlerOf<T>(GameObject go)

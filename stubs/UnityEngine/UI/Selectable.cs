@@ -65,16 +65,12 @@ namespace UnityEngine.UI
 
 		public float minValue = 0f;
 		public float maxValue = 1f;
-		public bool wholeNumbers;
 		[SerializeField] float current;
 		public SliderEvent onValueChanged = new SliderEvent();
 
-		public float value { get { return Clean(current); } set { Set(value, true); } }
-
 		float Clean(float v)
 		{
-			v = Mathf.Clamp(v, Mathf.Min(minValue, maxValue), Mathf.Max(minValue, maxValue));
-			return wholeNumbers ? Mathf.Round(v) : v;
+			return Mathf.Clamp(v, Mathf.Min(minValue, maxValue), Mathf.Max(minValue, maxValue));
 		}
 
 		public void Set(float input, bool sendCallback)

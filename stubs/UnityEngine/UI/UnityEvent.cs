@@ -40,8 +40,6 @@ namespace UnityEngine.Events
 		public void AddPersistentListener(UnityAction<T0> call) { persistentCalls.Add(call); }
 		public void AddPersistentListener(UnityAction call) { persistentCalls.Add(call); }
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-		public void RemoveAllListeners() { calls.Clear(); }
 
 		public void Invoke(T0 arg0)
 		{
