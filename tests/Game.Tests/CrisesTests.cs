@@ -240,6 +240,7 @@ public class CrisesTests : IDisposable
 		Run(0.3f);
 		Assert.True(Vector3.Distance(ball.transform.position, kaiju.transform.position) > 7 && ball.hp < 1);
 		for (int i = 0; i < 100 && !kaiju.animation.IsPlaying("kaiju_blow"); i++) Run(0.5f);
+		Assert.True(kaiju.animation.IsPlaying("kaiju_blow"), "the kaiju never blew in 50 s");
 		Assert.False(kaiju.blowParticle.isEmitting);
 		var victims = Around(Mark(kaiju.transform.position + kaiju.transform.forward * 20), 3, 3);
 		Run(1.2f);

@@ -222,6 +222,7 @@ namespace UnityEngine
 			SceneManagement.SceneManager.ResetScenes();
 			Resources.ClearCache();
 			Input.Reset(); EventSystems.EventSystem.Reset(); ParticleSystem.ResetRandom();
+			Object.ResetIds(); Physics.Reset(); Shader.Reset();
 		}
 	}
 

@@ -11,6 +11,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool destroyed;
 		[NonSerialized] static int nextId = 1;
 		[NonSerialized] readonly int instanceId = nextId++;
+		internal static void ResetIds() { nextId = 1; }
 		string objectName;
 
 		public string name

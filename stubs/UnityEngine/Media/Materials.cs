@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
 		internal static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
+		internal static void Reset() { found.Clear(); globals.Clear(); }
 
 		public static Shader Find(string name)
 		{

@@ -12,6 +12,7 @@ namespace UnityEngine
 		const int AllLayers = ~0;
 		static readonly List<Collider> colliders = new List<Collider>();
 		static HashSet<long> touching = new HashSet<long>();
+		internal static void Reset() { touching.Clear(); } // pairs of instance ids, which a reset hands out again
 
 		internal static void Register(Collider c) { colliders.Add(c); }
 
