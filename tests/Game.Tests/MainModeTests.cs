@@ -143,9 +143,13 @@ public class MainModeTests : IDisposable
 		Assert.Equal(0, Time.timeScale);
 		Assert.Equal(crisis.instructionData.title, game.commonLibrary.InfoComicPanel.title.text);
 		Assert.Contains(game.commonLibrary.upperTextBubble.text.text, TextManager.GetList(crisis.name, "playercommon"));
+		Run(5);
+		Assert.True(game.commonLibrary.upperTextBubble.isShowingText()); // its time is game time
 		Act("click comicClose");
 		Assert.Equal(1, Time.timeScale);
 		Assert.True(MainData.didShowTutor(crisis.name));
+		Run(4);
+		Assert.False(game.commonLibrary.upperTextBubble.isShowingText());
 	}
 
 	// Coins spawned often, tapped where nothing is in front of them and above the weapon bar, which takes the taps below it.

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -24,7 +26,7 @@ public class MenuTests : IDisposable
 		global::Play.Game.Start(scene, 1, data, dev);
 	}
 
-	public void Dispose() { EngineLoop.Output = Console.WriteLine; }
+	public void Dispose() { EngineLoop.Output = Console.WriteLine; StoreStandIn.ClearBoughtForTest(); }
 
 	// Runs the given seconds with the script's times counted from now.
 	static void Run(float seconds, string script = "")
@@ -38,6 +40,7 @@ public class MenuTests : IDisposable
 	static string Shown(string name) { return GameObject.Find(name)?.GetComponent<Text>().text; }
 	static bool Printed(string text) { return lines.Any(l => l.Contains(text)); }
 	static List<MenuAvatarControllerProfile> Profiles() { return UnityEngine.Object.FindObjectsOfType<MenuAvatarControllerProfile>().Where(p => p.name == "Profile(Clone)").ToList(); }
+	static object Banner() { return typeof(AdManager).GetField("bannerView", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
 
 	[Fact]
 	public void StartPlaysTheIntroAndGoesToTheMenuThroughTheTransition()
@@ -112,7 +115,7 @@ public class MenuTests : IDisposable
 		Run(1.5f, "0.1 click GameButton; 1.3 click UnlockMode");
 		Assert.Equal(0, (int)MainData.coins);
 		Assert.Equal(new[] { "wall" }, MainData.unlockedGameModes);
-		Assert.True(Printed("scene loaded: wall_opening") || Printed("Scene 'wall_opening' couldn't be loaded"));
+		Assert.Equal("wall_opening", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
@@ -151,8 +154,9 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void CreditLinksOpenAndTheSecretTapsToggleDevelopMode()
+	public void CreditLinksOpenTheSecretTapsToggleDevelopModeAndTheBoughtBeerIsHeld()
 	{
+		StoreStandIn.MarkBoughtForTest(Purchaser.ProductBeer);
 		Start("\"newsNotificationDate\":\"" + seen + "\"");
 		string taps = string.Join(";", Enumerable.Range(0, 21).Select(i => FormattableString.Invariant($"{0.3 + i * 0.05} click Computer")));
 		Run(2, "0.1 click CreditsButton; 0.2 click Website; 0.25 click Twitter; " + taps);
@@ -161,7 +165,7 @@ public class MenuTests : IDisposable
 		Assert.Equal("Develop mode on", Shown("DevMessageText"));
 		Run(1.5f, taps);
 		Assert.False(MainData.developMode);
-		Assert.False(Purchaser.checkIfPurchased(Purchaser.ProductBeer));
+		Assert.Equal("beer", (typeof(CountryBallBase).GetField("toolInHand", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Find<CountryBallBase>("HongKong")) as ObjectData)?.name);
 	}
 
 	[Fact]
@@ -212,14 +216,18 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void AdsStartWithTheMenuBannerClearedOnExit()
+	public void TheBannerShowsInTheMenuAndOnPauseAndIsClearedOnExitAndResume()
 	{
-		Start("\"newsNotificationDate\":\"" + seen + "\"");
+		Start("\"skipTutor\":1,\"newsNotificationDate\":\"" + seen + "\"");
 		Run(0.2f);
-		Assert.True(Printed("ads: unity ads initialized") && Printed("ads: banner shown"));
-		SceneManager.LoadScene("opening");
-		Run(0.1f);
-		Assert.True(Printed("ads: banner destroyed"));
+		Assert.NotNull(Banner());
+		Run(3, "0.1 click GameButton; 1.5 click Play");
+		Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+		Assert.Null(Banner());
+		Run(0.3f, "0.1 click pauseButton");
+		Assert.NotNull(Banner());
+		Run(0.3f, "0.1 click resumeButton");
+		Assert.Null(Banner());
 	}
 
 	[Fact]

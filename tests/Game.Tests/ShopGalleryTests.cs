@@ -88,9 +88,8 @@ public class ShopGalleryTests : IDisposable
 	{
 		Menu("", "ShopButton");
 		Run(0.5f, "0.1 click UnlockAll; 0.2 click Beer; 0.3 click Restore");
-		Assert.True(Printed("store: purchase unlock_basic declined") && Printed("store: purchase beer declined"));
+		Assert.True(Printed("OnPurchaseFailed: FAIL. Product: 'unlock_basic'") && Printed("OnPurchaseFailed: FAIL. Product: 'beer'"));
 		Assert.Equal("Unlock all for $0.99", Shown("UnlockAllText"));
-		Assert.False(Purchaser.checkIfPurchased(Purchaser.ProductUnlockBasic) || Purchaser.checkIfPurchased(Purchaser.ProductBeer));
 		Assert.Equal(new[] { Color.white, Color.white }, new[] { "UnlockAll", "Beer" }.Select(b => GameObject.Find(b).GetComponent<Image>().color));
 		Assert.Single(MainData.countryUnlockedList);
 		StoreStandIn.MarkBoughtForTest(Purchaser.ProductBeer);
@@ -102,13 +101,13 @@ public class ShopGalleryTests : IDisposable
 	[Fact]
 	public void TheRewardedAdGivesCoinsUntilTheDailyLimit()
 	{
-		Menu(",\"coins\":10,\"movieDate\":\"" + DateTime.Today.ToString("yyyy-MM-dd") + "\",\"movieTimes\":3", "ShopButton");
-		Run(0.5f, "0.1 click WatchAd; 0.3 click WatchAd");
+		Menu(",\"coins\":10,\"movieDate\":\"2000-01-01\",\"movieTimes\":5", "ShopButton"); // a day at the limit, but not today
+		Run(0.5f, "0.1 click WatchAd; 0.15 click WatchAd; 0.2 click WatchAd; 0.25 click WatchAd; 0.3 click WatchAd");
 		Assert.True(Printed("ads: rewardedVideo shown"));
-		Assert.Equal("130", Shown("Coins"));
+		Assert.Equal("310", Shown("Coins"));
 		Run(0.2f, "0.1 click WatchAd");
 		Assert.Equal("Please wait for tomorrow", Shown("AlertText"));
-		Assert.Equal(130, (int)MainData.coins);
+		Assert.Equal(310, (int)MainData.coins);
 	}
 
 	[Fact]

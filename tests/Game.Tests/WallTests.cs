@@ -36,6 +36,7 @@ public class WallTests : IDisposable
 	[InlineData("retryButton", "MainScene")]
 	public void OpeningPlaysItsSequenceAndHandsOverToTheWallOrTheMainMode(string button, string scene)
 	{
+		MainData.bonusScores.Clear(); // kept by the game for the whole process
 		var controller = Start<GameController>("wall_opening");
 		var opening = UnityEngine.Object.FindObjectOfType<WallOpeningController>();
 		Run(0.5f);
