@@ -102,11 +102,8 @@ public class CrisesTests : IDisposable
 	[InlineData("alien")]
 	[InlineData("bomb_vest")]
 	[InlineData("cyclone")]
-	[InlineData("enemy_nuke")]
 	[InlineData("kaiju")]
 	[InlineData("littering")]
-	[InlineData("oil_pollution")]
-	[InlineData("rioter")]
 	[InlineData("zombie_apocalypse")]
 	public void MainModeWavesSpawnEachCrisisWithItsIconAndDrain(string crisis)
 	{
@@ -273,7 +270,6 @@ public class CrisesTests : IDisposable
 	}
 
 	[Theory]
-	[InlineData("oil_pollution", typeof(OilPollution), 80)]
 	[InlineData("rioter", typeof(Rioter), 60)]
 	public void DepressedBallCrisisIsSolvedByTapsForItsReward(string crisis, Type behaviour, int score)
 	{

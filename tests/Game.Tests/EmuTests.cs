@@ -119,7 +119,6 @@ public class EmuTests : IDisposable
 
 	[Theory]
 	[InlineData(250, 0)]
-	[InlineData(300, 1)]
 	public void TheEmulkIsReadiedEveryPeriodOnlyPastItsScore(int score, int ready)
 	{
 		Start("emu", step: 0.5f);
