@@ -16,7 +16,7 @@ namespace UnityEngine
 		// Nothing is laid out or drawn, so there is nothing to bring up to date.
 		public static void ForceUpdateCanvases() { }
 
-		// The camera that turns this canvas's world positions into screen pixels; null where world units are pixels.
+		// The camera that renders this canvas and answers its events; null for an overlay canvas.
 		internal Camera EventCamera
 		{
 			get
