@@ -17,23 +17,27 @@ namespace Play
 			float seconds = 10, step = 1f / 30f;
 			int seed = 1;
 			bool dev = false;
-			for (int i = 0; i < args.Length; i++)
+			try
 			{
-				switch (args[i])
+				for (int i = 0; i < args.Length; i++)
 				{
-					case "--seconds": seconds = Number(args[++i]); break;
-					case "--seed": seed = int.Parse(args[++i]); break;
-					case "--data": data = args[++i]; break;
-					case "--dev": dev = true; break;
-					case "--step": step = Number(args[++i]); break;
-					case "--script": script += ";" + args[++i]; break;
-					case "--script-file": script += ";" + File.ReadAllText(args[++i]).Replace('\n', ';'); break;
-					case "-h": case "--help": Console.WriteLine(Usage); return 0;
-					default:
-						if (args[i].StartsWith("--") || scene != null) { Console.Error.WriteLine(Usage); return 2; }
-						scene = args[i]; break;
+					switch (args[i])
+					{
+						case "--seconds": seconds = Number(args[++i]); break;
+						case "--seed": seed = int.Parse(args[++i]); break;
+						case "--data": data = args[++i]; break;
+						case "--dev": dev = true; break;
+						case "--step": step = Number(args[++i]); break;
+						case "--script": script += ";" + args[++i]; break;
+						case "--script-file": script += ";" + File.ReadAllText(args[++i]).Replace('\n', ';'); break;
+						case "-h": case "--help": Console.WriteLine(Usage); return 0;
+						default:
+							if (args[i].StartsWith("--") || scene != null) { Console.Error.WriteLine(Usage); return 2; }
+							scene = args[i]; break;
+					}
 				}
 			}
+			catch (IndexOutOfRangeException) { Console.Error.WriteLine(Usage); return 2; }
 			EngineLoop.FixedStep = step;
 			Game.Start(scene, seed, data, dev);
 			Game.Run(seconds, ScriptInput.Parse(script));

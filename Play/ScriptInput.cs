@@ -44,7 +44,7 @@ namespace Play
 		static GameObject Find(string[] args)
 		{
 			int n = 1;
-			if (args.Length > 1 && args[^1].StartsWith("#") && int.TryParse(args[^1].Substring(1), out n)) args = args[..^1];
+			if (args.Length > 1 && args[^1].StartsWith("#") && int.TryParse(args[^1].Substring(1), out int k)) { n = k; args = args[..^1]; }
 			string name = string.Join(" ", args);
 			if (n == 1) return GameObject.Find(name);
 			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ElementAtOrDefault(n - 1);

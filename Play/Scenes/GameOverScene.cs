@@ -184,8 +184,10 @@ namespace Play
 			e.americaAnimation = e.america.gameObject.AddComponent<Animation>();
 			e.america.idleAnimations = new[] { Common.Clip("Idle01", 2) };
 			AnimationClip pullGun = Common.Clip("usa_pullGun", 1, (0.3f, "trigger"), (0.7f, "trigger"));
-			pullGun.events[0].stringParameter = "pick";
-			pullGun.events[1].stringParameter = "reload";
+			AnimationEvent[] pullGunEvents = pullGun.events;
+			pullGunEvents[0].stringParameter = "pick";
+			pullGunEvents[1].stringParameter = "reload";
+			pullGun.events = pullGunEvents;
 			e.americaAnimation.AddClip(pullGun, pullGun.name);
 			e.americaAnimation.AddClip(Common.Clip("Idle02", 2), "Idle02");
 			e.america.gameObject.AddComponent<AnimationMessager>().onTriggered.AddPersistentListener(e.OnUSAnimationMessage);
@@ -228,6 +230,7 @@ namespace Play
 			heart.sharedMaterial = new Material(Shader.Find("Unlit/Texture")) { name = "heartbeat" };
 			e.heartBeat = new Renderer[] { heart };
 			e.black = Common.Image("black", Ui(t, "blackCanvas"), 0, 0, 1280, 720).gameObject;
+			e.black.GetComponent<Image>().color = Color.black;
 			return e;
 		}
 

@@ -45,6 +45,7 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void StartPlaysTheIntroAndGoesToTheMenuThroughTheTransition()
 	{
+		Assert.Equal(2, global::Play.Program.Main(new[] { "menu", "--seconds" }));
 		Start("");
 		global::Play.Game.Start(null, 1, Application.persistentDataPath, false);
 		Assert.Equal("opening", SceneManager.GetActiveScene().name);
