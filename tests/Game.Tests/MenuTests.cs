@@ -216,6 +216,21 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void AFailedNewsRequestShowsNothing()
+	{
+		Start("\"newsNotificationDate\":\"" + seen + "\"");
+		var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
+		menu.StopAllCoroutines();
+		menu.newsPanel.url = new Uri(Path.Combine(Path.GetTempPath(), "no-news-" + Guid.NewGuid()) + "/").AbsoluteUri; // offline
+		menu.newsAPI = menu.newsPanel.url + "news_v2.php";
+		menu.StartCoroutine("loadNews");
+		Run(0.5f);
+		Assert.False(Printed("Exception"));
+		Assert.True(menu.newsPanel.isLoaded);
+		Assert.Null(GameObject.Find("NewsCanvas"));
+	}
+
+	[Fact]
 	public void TheBannerShowsInTheMenuAndOnPauseAndIsClearedOnExitAndResume()
 	{
 		Start("\"skipTutor\":1,\"newsNotificationDate\":\"" + seen + "\"");

@@ -73,7 +73,9 @@ public class MainMenuController : MonoBehaviour {
         WWW www = new WWW(newsAPI);
 		yield return www;
 		
-		Hashtable data = XUPorterJSON.MiniJSON.jsonDecode(www.text)as Hashtable;
+		Hashtable data = (string.IsNullOrEmpty(www.error) ? XUPorterJSON.MiniJSON.jsonDecode(www.text) : null) as Hashtable;
+		www.Dispose();
+		if(data == null) yield break;
 
 		DateTime dataDate = DateTime.Parse(data["date"].ToString());
 

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		readonly string url;
 		byte[] data;
@@ -48,6 +48,7 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return done; } }
+		public string error { get { return failure; } }
 		public string text
 		{
 			get
@@ -67,5 +68,6 @@ namespace UnityEngine
 		}
 
 		public override bool keepWaiting { get { return !isDone; } }
+		public void Dispose() { data = null; }
 	}
 }

@@ -22,14 +22,16 @@ public class NewsPanelV2 : MonoBehaviour {
 		init();
 	}
 	public void init() {
+		if(www != null) www.Dispose();
 		www = new WWW(url+"news_v2.php");
 		isLoaded = false;
 	}
 	void Update() {
 		if(!isLoaded && www!=null && www.isDone) {
-			Hashtable parsed_json = MiniJSON.jsonDecode(www.text) as Hashtable;
+			Hashtable parsed_json = (string.IsNullOrEmpty(www.error) ? MiniJSON.jsonDecode(www.text) : null) as Hashtable;
+			www.Dispose();
 
-			ArrayList list = parsed_json["data"] as ArrayList;
+			ArrayList list = (parsed_json != null ? parsed_json["data"] as ArrayList : null) ?? new ArrayList();
 			foreach (object item in list) {
 				Hashtable cell = item as Hashtable;
 				NewsPanelV2Item newsItem = Instantiate(itemSource);
@@ -76,5 +78,6 @@ public class NewsPanelV2 : MonoBehaviour {
 		WWW ais = new WWW(url + imgLink);
 		yield return ais;
 		item.image.texture = ais.texture;
+		ais.Dispose();
 	}
 }
