@@ -80,6 +80,8 @@ public class MenuTests : IDisposable
 		Assert.False(Printed("application quit"));
 		Run(1.2f);
 		Assert.NotNull(GameObject.Find("BaseUI"));
+		Run(2, "0.1 click GameButton; 0.5 key Escape"); // back while the page still zooms in
+		Assert.NotNull(GameObject.Find("BaseUI"));
 	}
 
 	[Fact]

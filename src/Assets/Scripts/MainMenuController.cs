@@ -152,7 +152,7 @@ public class MainMenuController : MonoBehaviour {
 			this.transitionView.targetCamera = this.current.button.targetCamera;
 
 			transitionView.GetComponent<RectTransform>().position = this.current.button.transform.position;
-			this.StartCoroutine(this.scaleInView());
+			this.StartCoroutine("scaleInView");
 			
 			//tell target camera which object it render is selected
 			this.current.scene.SendMessage("onTapIn", SendMessageOptions.DontRequireReceiver);
@@ -216,6 +216,7 @@ public class MainMenuController : MonoBehaviour {
 	public void onBackTap() {
 		if (this.current != null) {
 			//switch back to base ui
+			StopCoroutine("scaleInView");
 			StartCoroutine(this.scaleOutView());
 			
 			//tell target camera it does not showing
