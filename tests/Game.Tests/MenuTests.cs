@@ -186,6 +186,9 @@ public class MenuTests : IDisposable
 	{
 		Start("\"skipTutor\":1,\"selectedGameMode\":\"wall\",\"newsNotificationDate\":\"" + seen + "\"");
 		int raised = 0;
+		Action once = null;
+		once = () => MainEventListener.RemoveEvent("CensorshipToggle", once); // a handler that leaves while raised
+		MainEventListener.AddEvent("CensorshipToggle", once);
 		MainEventListener.AddEvent("CensorshipToggle", () => raised++);
 		Run(0.2f, "0.1 click Censorship");
 		Assert.Equal(1, raised);

@@ -25,7 +25,7 @@ public class MainEventListener {
 	
 	public static void Trigger(string eventLabel) {
 		if(list.ContainsKey(eventLabel)) {
-			foreach(Action f in list[eventLabel]) {
+			foreach(Action f in list[eventLabel].ToArray()) {
 				f();
 			}
 		}
