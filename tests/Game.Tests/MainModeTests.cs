@@ -345,6 +345,7 @@ public class MainModeTests : IDisposable
 		Assert.True(sources[0].volume < 1 && sources[1].volume > 0 && sources[1].isPlaying);
 		Run(1);
 		Assert.True(sources[0].volume == 0 && sources[1].volume == 1);
+		Assert.False(sources[0]); // the faded one is gone
 
 		MusicSoundController.musicVolume = 0.4f;
 		MusicSoundController.soundVolume = 0.2f;

@@ -208,6 +208,20 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void MusicChangedWhileMutedPlaysWhenTheVolumeIsRaised()
+	{
+		foreach (var f in new[] { ("_musicVolume", (object)1f), ("currentMusic", null), ("currentMusicClip", null) }) // as a new process has them
+			typeof(MusicSoundController).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, f.Item2);
+		Start("\"musicVolume\":0,\"newsNotificationDate\":\"" + seen + "\"");
+		Run(2.5f, "0.1 click GalleryButton; 1.3 click GalleryItem(Clone) #22; 1.4 click Back");
+		Run(2, "0.1 click SettingsButton; 1.3 tap 865 460");
+		AudioSource music = MusicSoundController.instance.GetComponents<AudioSource>().Last(s => s.loop);
+		Assert.Equal("music_normal", music.clip.name);
+		Assert.True(music.isPlaying);
+		Assert.Equal(0.25f, music.volume, 2);
+	}
+
+	[Fact]
 	public void NewsShowsOnceWhenNewerThanTheLastShown()
 	{
 		Start("");

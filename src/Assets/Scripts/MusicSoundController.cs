@@ -62,17 +62,18 @@ public class MusicSoundController {
 			return;
 		}
 		currentMusicClip = clip;
-		if(_musicVolume > 0) {
+		{
 			if(currentMusic) {
 				DOTween.Kill(currentMusic);
-				currentMusic.DOFade(0, currentMusic.volume);
+				AudioSource old = currentMusic;
+				currentMusic.DOFade(0, currentMusic.volume).OnComplete(() => GameObject.Destroy(old));
 			}
 			AudioSource source = instance.AddComponent<AudioSource>();
 			source.volume = 0;
 			source.DOFade(_musicVolume, _musicVolume);
 			source.clip = clip;
 			source.loop = loop;
-			source.Play();
+			if(_musicVolume > 0) source.Play();
 
 			currentMusic = source;
 		}
