@@ -121,14 +121,17 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void FirstVisitGivesTheTutorialSpeech()
+	public void FirstVisitGivesTheTutorialSpeechAndItsWeapons()
 	{
-		Start("\"newsNotificationDate\":\"" + seen + "\"");
+		Start("\"weaponSelected\":\"drone\",\"newsNotificationDate\":\"" + seen + "\"");
 		Run(2.5f, "0.1 click GameButton");
 		Assert.Equal(TextManager.general.GetList("tutor_before_weapon")[0], Shown("TutorSpeech"));
 		Assert.False(Find<Button>("Play").interactable);
 		Run(0.2f, "0.1 tap 5 5");
 		Assert.Equal(TextManager.general.GetList("tutor_before_weapon")[1], Shown("TutorSpeech"));
+		Run(5, "0.1 tap 5 5; 0.3 tap 5 5; 3.5 click Play"); // Play during the lines after the weapons
+		Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+		Assert.Equal(new[] { "tap", "nuclear", "sniper" }, MainData.weaponSelectedList.Select(w => w.name));
 	}
 
 	[Fact]

@@ -221,6 +221,9 @@ public class MenuGameController : MonoBehaviour {
 		tutorLibrary.bubble.gameObject.SetActive(true);
 		tutorLibrary.bubble.DOScale(Vector3.one, 0.5f);
 
+		MainData.weaponSelectedList = new List<PlayerWeaponData>();
+		MainData.weaponSelectedList.AddRange(presetWeapons);
+
 		playButton.interactable = true;
 		for(int i=0; i< afterSpeech.Length; i++)
 		{
@@ -231,9 +234,6 @@ public class MenuGameController : MonoBehaviour {
 			}
 			yield return null;
 		}
-
-		MainData.weaponSelectedList = new List<PlayerWeaponData>();
-		MainData.weaponSelectedList.AddRange(presetWeapons);
 
 
 		tutorLibrary.root.SetActive(false);
