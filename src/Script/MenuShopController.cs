@@ -185,7 +185,7 @@ public class MenuShopController : MonoBehaviour {
         StartCoroutine("playDraw");
 
         MusicSoundController.playMusic(null, true);
-        drawSoundSource = gameObject.AddComponent<AudioSource>();
+        if (!drawSoundSource) drawSoundSource = gameObject.AddComponent<AudioSource>();
         drawSoundSource.volume = MusicSoundController.musicVolume;
         drawSoundSource.clip = drawSound;
         drawSoundSource.loop = true;
@@ -226,7 +226,7 @@ public class MenuShopController : MonoBehaviour {
         StartCoroutine("playUnlock");
 
         MusicSoundController.playMusic(null, true);
-        drawSoundSource = gameObject.AddComponent<AudioSource>();
+        if (!drawSoundSource) drawSoundSource = gameObject.AddComponent<AudioSource>();
         drawSoundSource.volume = MusicSoundController.musicVolume;
         drawSoundSource.clip = drawSound;
         drawSoundSource.loop = true;

@@ -63,6 +63,7 @@ public class ShopGalleryTests : IDisposable
 		Run(4.5f);
 		Assert.Equal(Assert.Single(MainData.decorationUnlockedList).getTitle(), Shown("ResultTitle"));
 		Assert.Equal(50, (int)MainData.coins);
+		Assert.Single(UnityEngine.Object.FindObjectOfType<MenuShopController>().GetComponents<AudioSource>()); // the draw sound's, kept
 	}
 
 	[Fact]
