@@ -39,6 +39,7 @@ namespace GoogleMobileAds.Api
 
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<EventArgs> OnAdOpening;
 		public event EventHandler<EventArgs> OnAdClosed;
 		public event EventHandler<EventArgs> OnAdLeavingApplication;
 
@@ -64,9 +65,16 @@ namespace GoogleMobileAds.Api
 		readonly string adUnitId;
 		bool loaded;
 
+		public event EventHandler<EventArgs> OnAdLoaded;
+
 		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
-		public void LoadAd(AdRequest request) { loaded = true; }
+		public void LoadAd(AdRequest request)
+		{
+			loaded = true;
+			OnAdLoaded?.Invoke(this, EventArgs.Empty);
+		}
 		public void Show() { EngineLoop.Print("ads: interstitial " + (loaded ? "shown" : "not loaded, not shown") + " (" + adUnitId + ")"); }
+		public void Destroy() { EngineLoop.Print("ads: interstitial destroyed (" + adUnitId + ")"); }
 	}
 }

@@ -21,14 +21,13 @@ public class AdManager : MonoBehaviour
         // 광고 표시는 한 번에 한 개로 제한된다
         if (interstitial != null)
         {
-            interstitial.Show();
-            return;
+            interstitial.Destroy();
         }
 
         interstitial = new InterstitialAd(adUnitId);
+        interstitial.OnAdLoaded += (sender, args) => ((InterstitialAd)sender).Show();
 
         interstitial.LoadAd(createAdRequest());
-        interstitial.Show();
     }
     static public void RequestBanner()
     {
@@ -47,7 +46,7 @@ public class AdManager : MonoBehaviour
         // 광고 이벤트 리치 등록
         bannerView.OnAdLoaded += HandleAdLoaded;
         bannerView.OnAdFailedToLoad += HandleAdFailedToLoad;
-        bannerView.OnAdLoaded += HandleAdOpened;
+        bannerView.OnAdOpening += HandleAdOpened;
         bannerView.OnAdClosed += HandleAdClosed;
         bannerView.OnAdLeavingApplication += HandleAdLeftApplication;
 
