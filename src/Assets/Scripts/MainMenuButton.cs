@@ -92,6 +92,9 @@ public class MainMenuButton : MonoBehaviour {
 	
 	
 	void OnDrawGizmos() {
+		if (this.referenceCamera == null) {
+			return;
+		}
 		
 		Vector3[] worldCorners = new Vector3[4];
 		RectTransform transform = this.GetComponent<RectTransform>();
