@@ -81,6 +81,8 @@ public class MenuTests : IDisposable
 		Assert.False(Printed("application quit"));
 		Run(1.2f);
 		Assert.NotNull(GameObject.Find("BaseUI"));
+		Run(2, "0.1 click GameButton; 0.5 key Escape"); // back while the page still zooms in
+		Assert.NotNull(GameObject.Find("BaseUI"));
 	}
 
 	[Fact]
@@ -120,14 +122,17 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void FirstVisitGivesTheTutorialSpeech()
+	public void FirstVisitGivesTheTutorialSpeechAndItsWeapons()
 	{
-		Start("\"newsNotificationDate\":\"" + seen + "\"");
+		Start("\"weaponSelected\":\"drone\",\"newsNotificationDate\":\"" + seen + "\"");
 		Run(2.5f, "0.1 click GameButton");
 		Assert.Equal(TextManager.general.GetList("tutor_before_weapon")[0], Shown("TutorSpeech"));
 		Assert.False(Find<Button>("Play").interactable);
 		Run(0.2f, "0.1 tap 5 5");
 		Assert.Equal(TextManager.general.GetList("tutor_before_weapon")[1], Shown("TutorSpeech"));
+		Run(5, "0.1 tap 5 5; 0.3 tap 5 5; 3.5 click Play"); // Play during the lines after the weapons
+		Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+		Assert.Equal(new[] { "tap", "nuclear", "sniper" }, MainData.weaponSelectedList.Select(w => w.name));
 	}
 
 	[Fact]
@@ -185,6 +190,9 @@ public class MenuTests : IDisposable
 	{
 		Start("\"skipTutor\":1,\"selectedGameMode\":\"wall\",\"newsNotificationDate\":\"" + seen + "\"");
 		int raised = 0;
+		Action once = null;
+		once = () => MainEventListener.RemoveEvent("CensorshipToggle", once); // a handler that leaves while raised
+		MainEventListener.AddEvent("CensorshipToggle", once);
 		MainEventListener.AddEvent("CensorshipToggle", () => raised++);
 		Run(0.2f, "0.1 click Censorship");
 		Assert.Equal(1, raised);
@@ -204,6 +212,20 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void MusicChangedWhileMutedPlaysWhenTheVolumeIsRaised()
+	{
+		foreach (var f in new[] { ("_musicVolume", (object)1f), ("currentMusic", null), ("currentMusicClip", null) }) // as a new process has them
+			typeof(MusicSoundController).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, f.Item2);
+		Start("\"musicVolume\":0,\"newsNotificationDate\":\"" + seen + "\"");
+		Run(2.5f, "0.1 click GalleryButton; 1.3 click GalleryItem(Clone) #22; 1.4 click Back");
+		Run(2, "0.1 click SettingsButton; 1.3 tap 865 460");
+		AudioSource music = MusicSoundController.instance.GetComponents<AudioSource>().Last(s => s.loop);
+		Assert.Equal("music_normal", music.clip.name);
+		Assert.True(music.isPlaying);
+		Assert.Equal(0.25f, music.volume, 2);
+	}
+
+	[Fact]
 	public void NewsShowsOnceWhenNewerThanTheLastShown()
 	{
 		Start("");
@@ -213,6 +235,21 @@ public class MenuTests : IDisposable
 		Assert.True(MainData.newsNotificationDate > DateTime.Now.AddMinutes(-1));
 		global::Play.Game.Start("menu", 1, Application.persistentDataPath, false);
 		Run(0.5f);
+		Assert.Null(GameObject.Find("NewsCanvas"));
+	}
+
+	[Fact]
+	public void AFailedNewsRequestShowsNothing()
+	{
+		Start("\"newsNotificationDate\":\"" + seen + "\"");
+		var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
+		menu.StopAllCoroutines();
+		menu.newsPanel.url = new Uri(Path.Combine(Path.GetTempPath(), "no-news-" + Guid.NewGuid()) + "/").AbsoluteUri; // offline
+		menu.newsAPI = menu.newsPanel.url + "news_v2.php";
+		menu.StartCoroutine("loadNews");
+		Run(0.5f);
+		Assert.False(Printed("Exception"));
+		Assert.True(menu.newsPanel.isLoaded);
 		Assert.Null(GameObject.Find("NewsCanvas"));
 	}
 

@@ -73,7 +73,9 @@ public class MainMenuController : MonoBehaviour {
         WWW www = new WWW(newsAPI);
 		yield return www;
 		
-		Hashtable data = XUPorterJSON.MiniJSON.jsonDecode(www.text)as Hashtable;
+		Hashtable data = (string.IsNullOrEmpty(www.error) ? XUPorterJSON.MiniJSON.jsonDecode(www.text) : null) as Hashtable;
+		www.Dispose();
+		if(data == null) yield break;
 
 		DateTime dataDate = DateTime.Parse(data["date"].ToString());
 
@@ -150,7 +152,7 @@ public class MainMenuController : MonoBehaviour {
 			this.transitionView.targetCamera = this.current.button.targetCamera;
 
 			transitionView.GetComponent<RectTransform>().position = this.current.button.transform.position;
-			this.StartCoroutine(this.scaleInView());
+			this.StartCoroutine("scaleInView");
 			
 			//tell target camera which object it render is selected
 			this.current.scene.SendMessage("onTapIn", SendMessageOptions.DontRequireReceiver);
@@ -214,6 +216,7 @@ public class MainMenuController : MonoBehaviour {
 	public void onBackTap() {
 		if (this.current != null) {
 			//switch back to base ui
+			StopCoroutine("scaleInView");
 			StartCoroutine(this.scaleOutView());
 			
 			//tell target camera it does not showing
