@@ -148,6 +148,16 @@ public class ShopGalleryTests : IDisposable
 	}
 
 	[Fact]
+	public void AKillUsaReplayTakesEveryBallItMadeAway()
+	{
+		Menu(",\"contentUnlocked\":\"YouKillUS\"", "GalleryButton");
+		Run(0.2f, "0.1 click GalleryItem(Clone) #16");
+		Run(4, string.Join(";", Enumerable.Range(1, 16).Select(i => FormattableString.Invariant($"{i / 4f} tap 5 5"))));
+		Assert.True(Printed("scene unloaded: gameover"));
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CountryBallBackground>(), b => b.name == "country(Clone)");
+	}
+
+	[Fact]
 	public void AnOpeningReplayLoadsTheOpeningAndAMusicButtonPlaysItsTrack()
 	{
 		Menu(",\"contentUnlocked\":\"opening\"", "GalleryButton");

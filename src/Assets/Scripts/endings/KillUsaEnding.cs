@@ -197,5 +197,6 @@ public class KillUsaEnding : EndingBase
 		{
 			Destroy(b.gameObject);
 		}
+		Destroy(franceBall.gameObject);
 	}
 }
