@@ -228,6 +228,14 @@ public class CrisesTests : IDisposable
 	}
 
 	[Fact]
+	public void AShotCycloneFlashesAndThenLooksAsBefore()
+	{
+		var cyclone = Sandbox("cyclone").GetComponent<Cyclone>();
+		for (int i = 0; i < 2; i++) { Hit(cyclone, "sniper", 1); Run(1); }
+		Assert.Single(cyclone.centerArea.sharedMaterials);
+	}
+
+	[Fact]
 	public void KaijuPushesBlowsThroughItsClipAndFallsToNukes()
 	{
 		var kaiju = Sandbox("kaiju").GetComponent<Kaiju>();

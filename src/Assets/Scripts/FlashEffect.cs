@@ -43,9 +43,10 @@ public class FlashEffect : MonoBehaviour
     void Update()
     {
         life -= Time.deltaTime;
-        if (renderer && life < 0)
+        if (!renderer || life < 0)
         {
             Destroy(this);
+            return;
         }
         material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, 0.5f * life / lifespan));
 
@@ -58,5 +59,16 @@ public class FlashEffect : MonoBehaviour
         for (int i = 0, n = 1; i < n - count; i++)
             materials.Add(this.material);
         renderer.sharedMaterials = materials.ToArray();
+    }
+
+    void OnDestroy()
+    {
+        if (renderer)
+        {
+            List<Material> materials = new List<Material>(renderer.sharedMaterials);
+            materials.Remove(material);
+            renderer.sharedMaterials = materials.ToArray();
+        }
+        Destroy(material);
     }
 }
