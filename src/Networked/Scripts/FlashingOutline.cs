@@ -34,8 +34,14 @@ public class FlashingOutline : MonoBehaviour
     }
     
 	void Update () {
+        if (material == null) return;
         material.SetColor("_OutlineColor",
             Color.Lerp(color1, color2,
                 Mathf.PingPong(Time.time / period, 1)));
+    }
+
+    void OnDestroy()
+    {
+        Destroy(material);
     }
 }
