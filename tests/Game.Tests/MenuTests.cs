@@ -62,6 +62,16 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void TheIntroFadesInFromABlackScreenThatCoversTheScreen()
+	{
+		Start("", "opening");
+		Run(0.5f);
+		Assert.Equal(new Vector2(Screen.width, Screen.height), Find<RectTransform>("black").rect.size);
+		Run(0.6f);
+		Assert.Null(GameObject.Find("black"));
+	}
+
+	[Fact]
 	public void PageButtonZoomsInAndBackEscapeOrMenuKeyMove()
 	{
 		Start("\"skipTutor\":1,\"newsNotificationDate\":\"" + seen + "\"");

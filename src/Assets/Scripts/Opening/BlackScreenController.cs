@@ -10,6 +10,7 @@ public static class BlackScreenController {
 		Image black = new GameObject("black", typeof(RectTransform)).AddComponent<Image>();
 		black.transform.SetParent(root.transform, false);
 		black.color = Color.black;
+		black.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
 		DOTween.To(() => black.color.a, a => black.color = new Color(0, 0, 0, a), 0, duration).OnComplete(() => {
 			Object.Destroy(root);
 			if (onDone != null) onDone();
