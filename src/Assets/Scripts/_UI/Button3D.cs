@@ -13,7 +13,7 @@ public class Button3D : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
 	public float pressScale = 0.9f;
 	private float originalScale = -1f;
 
-	void OnEnabled(){
+	void OnEnable(){
 		if(originalScale == -1f){
 			originalScale = transform.localScale.x;
 		}
