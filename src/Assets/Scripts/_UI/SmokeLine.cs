@@ -22,7 +22,7 @@ public class SmokeLine : MonoBehaviour {
 			ParticleSystem.Particle point = points[a];
 			point.remainingLifetime -= Time.deltaTime;
 			if(point.remainingLifetime < 0f){
-				points.RemoveAt(0);
+				points.RemoveAt(a);
 				a --;
 			} else {
 				points[a] = point;
