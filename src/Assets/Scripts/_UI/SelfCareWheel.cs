@@ -22,7 +22,7 @@ public class SelfCareWheel : MonoBehaviour {
 		Vector3 parallel = Vector3.Cross(transform.parent.rotation * axis, Vector3.down);
 		Vector3 point = (!referencePoint) ? transform.position + Vector3.down * radius : referencePoint.position;
 		float sign = Mathf.Sign(Vector3.Dot(point - lastTouchPoint, parallel));
-		transform.localRotation = Quaternion.Euler(Vector3.Distance(point, lastTouchPoint) / Mathf.PI / radius * 360f * sign, 0, 0) * transform.localRotation;
+		transform.localRotation = Quaternion.Euler(Vector3.Distance(point, lastTouchPoint) / Mathf.PI / radius * 180f * sign, 0, 0) * transform.localRotation;
 		if(test != Time.frameCount){
 			test = Time.frameCount;
 		}
