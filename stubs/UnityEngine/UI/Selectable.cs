@@ -15,6 +15,8 @@ namespace UnityEngine.UI
 		// Interactable itself and not switched off by a CanvasGroup above it.
 		public virtual bool IsInteractable() { return interactableValue && CanvasGroup.AllAllow(transform, g => g.interactable); }
 		protected bool IsActive() { return isActiveAndEnabled; }
+		// Unity registers the selectable and sets its transition state here; nothing here keeps either.
+		protected virtual void OnEnable() { }
 
 		// A selectable takes the press (so it, not an object behind it, gets the click); it shows no press state.
 		public virtual void OnPointerDown(PointerEventData eventData) { }

@@ -13,7 +13,8 @@ public class BottomWeaponButton : Button {
 	public AudioClip clickSound;
 	private Vector3 imagePos;
 
-	void OnEnable(){
+	protected override void OnEnable(){
+		base.OnEnable();
 		imagePos = image1.transform.localPosition;
 		image1.sprite = target.icon;
 	}
