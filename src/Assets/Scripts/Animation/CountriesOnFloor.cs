@@ -20,14 +20,14 @@ public class CountriesOnFloor : MonoBehaviour
         for (int i = 0; i < num; ++i)
         {
             Vector3 targetPosition  = new Vector3();
-            while (true)
+            for (int tries = 0; tries < 100; ++tries)
             {
                 targetPosition.x = Mathf.Lerp(-area.x / 2,area.x / 2, Random.value);
                 targetPosition.z = Mathf.Lerp(-area.y / 2,area.y / 2, Random.value);
                 bool needRetry = false;
                 foreach (var item in csList)
                 {
-                    if (Vector3.Distance(targetPosition,item.transform.position) < radius) {
+                    if (Vector3.Distance(transform.TransformPoint(targetPosition),item.transform.position) < radius) {
                         needRetry = true;
                         break;
                     }
