@@ -55,6 +55,15 @@ public class WeaponsTests : IDisposable
 		return riot;
 	}
 
+	// A second collider on the ball, a child's, as a body of several parts has.
+	static void Part(CountryBall ball)
+	{
+		var part = new GameObject("part");
+		part.transform.SetParent(ball.transform, false);
+		part.layer = ball.gameObject.layer;
+		part.AddComponent<SphereCollider>().center = new Vector3(0, 2, 0);
+	}
+
 	// Every line the weapon's text pack gives the US ball and the avatar.
 	static List<string> Quips(string weapon)
 	{
@@ -146,6 +155,7 @@ public class WeaponsTests : IDisposable
 		var close = CountryBall.getInnocentList().First(b => b != near && b != far);
 		close.StopAllCoroutines();
 		close.transform.up = close.transform.position = Quaternion.Euler(0, 6, 0) * near.transform.position;
+		Part(near); // shocked once all the same
 		Act("tap " + On(near), 0.1f);
 		Assert.InRange(near.hp, 0.5f, 0.52f);
 		Assert.InRange(close.hp, 0.5f, 0.52f);
@@ -231,6 +241,7 @@ public class WeaponsTests : IDisposable
 		var far = CountryBall.getInnocentList().First(b => b != near);
 		far.StopAllCoroutines();
 		far.transform.up = far.transform.position = Quaternion.Euler(0, 20, 0) * near.transform.position;
+		Part(near); // hit once all the same
 		Act("tap " + On(near), 1);
 		Assert.InRange(near.hp, 0.5f, 0.6f);
 		Assert.Equal(1, far.hp);

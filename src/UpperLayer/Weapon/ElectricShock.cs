@@ -41,9 +41,10 @@ public class ElectricShock : PlayerWeapon
         if (raycast(pointer.pressPosition, out RaycastHit hit))
         {
             var tap = createTapEffect(tapEffect, hit);
+            var shocked = new HashSet<IHittable>();
             foreach (var col in Physics.OverlapSphere(hit.point, radius)) {
                 var obj = (IHittable)col.GetComponentInParent(typeof(IHittable));
-                if (obj != null)
+                if (obj != null && shocked.Add(obj))
                 {
                     TempData.current.taserRecord ++;
                     var damageData = damage.clone();

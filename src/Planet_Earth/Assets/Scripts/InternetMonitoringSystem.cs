@@ -198,12 +198,13 @@ public class InternetMonitoringSystem : PlayerWeapon
                 Shader.SetGlobalVector("_BlackOut", hitPosition);
 
                 Collider[] allofColliders = Physics.OverlapSphere(raycastHit.point, attackRange);
+                HashSet<IHittable> hittables = new HashSet<IHittable>();
 
                 foreach (Collider c in allofColliders)
                 {
                     IHittable hittable = c.GetComponentInParent(typeof(IHittable)) as IHittable;
 
-                    if (hittable != null)
+                    if (hittable != null && hittables.Add(hittable))
                     {
                         DamageData currentDamage = damageHit.clone();
                         GameController.DoDamageModify(this, currentDamage);
