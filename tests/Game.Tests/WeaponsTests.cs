@@ -138,7 +138,9 @@ public class WeaponsTests : IDisposable
 		Act("tap " + On(ball));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Drone>());
 		Assert.Contains(Said(), Quips("drone"));
-		Run(1.5f);
+		Run(1);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TinyMissile>()); // it fires past its shootTiming of the flight
+		Run(2);
 		Assert.Equal(60, game.score);
 		Assert.Equal(1, TempData.current.droneRecord);
 	}

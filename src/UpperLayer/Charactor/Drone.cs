@@ -42,7 +42,7 @@ public class Drone : MonoBehaviour
         transform.rotation = Quaternion.LookRotation(pos - transform.position, targetPosition);
         transform.position = pos;
 
-        if (timer > shootTiming && !didShoot) {
+        if (progress > shootTiming && !didShoot) {
             didShoot = true;
 
             var missile = Instantiate(missileSource);
