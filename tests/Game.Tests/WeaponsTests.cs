@@ -203,6 +203,24 @@ public class WeaponsTests : IDisposable
 	}
 
 	[Fact]
+	public void BoomerangSwingsBetweenItsRadii()
+	{
+		var boomerang = Start<BoomerangSystem>("boomerang", ",\"soundVolume\":0");
+		Run(1);
+		var hold = Play.ScriptInput.Parse(Time.unscaledTime.ToString(CultureInfo.InvariantCulture) + " hold 640 360 4");
+		Play.Game.Run(1.5f, hold);
+		int atMin = 0;
+		for (int i = 0; i < 60; i++) // a swing in and out, held
+		{
+			Play.Game.Run(1 / 30f, hold);
+			var axis = Quaternion.AngleAxis(boomerang.targetAngle, Camera.main.transform.right) * -Camera.main.transform.forward;
+			if (Vector3.Angle(axis, boomerang.boomerang.position) * Mathf.Deg2Rad * game.planet.radius < boomerang.radiusMin + 0.5f)
+				atMin++;
+		}
+		Assert.InRange(atMin, 1, 20);
+	}
+
+	[Fact]
 	public void MagnetCollectsAVisibleCoinEveryFewSeconds()
 	{
 		var magnet = Start<Electromagnet>("magnet,tap");

@@ -65,7 +65,7 @@ public class BoomerangSystem : PlayerWeapon
         }
         float radius = GameController.instance.planet.radius;
         float test = 1f/(radius*2*Mathf.PI)*360 * progress;
-        float val = Mathf.Lerp(radiusMin, radiusMax, Mathf.Sin(Time.time * Mathf.PI * 1));
+        float val = Mathf.Lerp(radiusMin, radiusMax, Mathf.Sin(Time.time * Mathf.PI * 1) * 0.5f + 0.5f);
         var pos = offset * Quaternion.Euler(0, period*360, 0) * Quaternion.Euler(val*test, 0, 0) * Vector3.up * (radius + 5);
         pos = Vector3.Lerp(Camera.main.transform.TransformPoint(new Vector3(0, -3, -3)), pos, progress);
         boomerang.position = pos;
