@@ -335,7 +335,7 @@ public class WeaponsTests : IDisposable
 		Assert.Equal(1, TempData.current.mcFreedomRecord);
 		Assert.True(game.happiness > 0.9f);
 		Assert.True(game.upperPanel.rightBall.transform.localScale.x > 1);
-		shop.damage(new DamageData { damage = 30 });
+		shop.damage(new DamageData { damage = 20 }); // exactly its hp
 		Run(0.5f);
 		Act("tap 640 360");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<McFreedom>());

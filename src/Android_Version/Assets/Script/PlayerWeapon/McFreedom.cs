@@ -14,7 +14,7 @@ public class McFreedom : MonoBehaviour , IHittable
 	{
 		FlashEffect.create(this.gameObject, 0.5f);
 		hp -= damageData.damage;
-		if (hp < 0)
+		if (hp <= 0)
 		{
 			Instantiate(Resources.Load("Prefabs/Smoke"),
 				transform.position + transform.up * 4, Quaternion.identity);
