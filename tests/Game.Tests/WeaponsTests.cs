@@ -82,6 +82,10 @@ public class WeaponsTests : IDisposable
 		Act("tap " + On(ball), 0.1f);
 		Assert.InRange(ball.hp, 0.7f, 0.72f);
 		Assert.Equal(1, TempData.current.tapRecord);
+		Act("tap 640 200", 0.1f); // on the ground: a ring
+		var ring = UnityEngine.Object.FindObjectOfType<TapEffect>().GetComponent<Renderer>().material;
+		Run(1);
+		Assert.False(ring); // the ring's own material goes with it
 	}
 
 	[Fact]

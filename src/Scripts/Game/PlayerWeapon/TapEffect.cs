@@ -23,4 +23,8 @@ public class TapEffect : MonoBehaviour {
 			Destroy(gameObject);
 		}
 	}
+
+	private void OnDestroy() {
+		Destroy(material);
+	}
 }
