@@ -304,6 +304,16 @@ public class WeaponsTests : IDisposable
 	}
 
 	[Fact]
+	public void TroopersLandWithoutARangeCircle()
+	{
+		EngineLoop.FixedStep = 0.1f;
+		Start<TrooperSystem>("troopers").rangeCircle = null;
+		Run(1);
+		Act("tap 640 360", 6);
+		Assert.Equal(0, Vector3.Distance(UnityEngine.Object.FindObjectOfType<TrooperCountryBall>().transform.position, new Vector3(0, 0, -68)), 0);
+	}
+
+	[Fact]
 	public void LibertyStarChargesWhileHeldAndFiresInItsRange()
 	{
 		EngineLoop.FixedStep = 0.25f;

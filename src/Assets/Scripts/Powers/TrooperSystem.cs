@@ -129,7 +129,8 @@ public class TrooperSystem : PlayerWeapon
 			ball.setCountry(MainData.avatarCountry);
 		}
 		MusicSoundController.playSound(trooperOutSound);
-		rangeCircle.enabled = true;
+		if (rangeCircle)
+			rangeCircle.enabled = true;
 		ball.setObject(headgear);
 		ball.setObject(handgear);
 		ball.enabled = false;
