@@ -55,6 +55,15 @@ public class WeaponsTests : IDisposable
 		return riot;
 	}
 
+	// A second collider on the ball, a child's, as a body of several parts has.
+	static void Part(CountryBall ball)
+	{
+		var part = new GameObject("part");
+		part.transform.SetParent(ball.transform, false);
+		part.layer = ball.gameObject.layer;
+		part.AddComponent<SphereCollider>().center = new Vector3(0, 2, 0);
+	}
+
 	// Every line the weapon's text pack gives the US ball and the avatar.
 	static List<string> Quips(string weapon)
 	{
@@ -73,6 +82,10 @@ public class WeaponsTests : IDisposable
 		Act("tap " + On(ball), 0.1f);
 		Assert.InRange(ball.hp, 0.7f, 0.72f);
 		Assert.Equal(1, TempData.current.tapRecord);
+		Act("tap 640 200", 0.1f); // on the ground: a ring
+		var ring = UnityEngine.Object.FindObjectOfType<TapEffect>().GetComponent<Renderer>().material;
+		Run(1);
+		Assert.False(ring); // the ring's own material goes with it
 	}
 
 	[Fact]
@@ -129,7 +142,9 @@ public class WeaponsTests : IDisposable
 		Act("tap " + On(ball));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Drone>());
 		Assert.Contains(Said(), Quips("drone"));
-		Run(1.5f);
+		Run(1);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TinyMissile>()); // it fires past its shootTiming of the flight
+		Run(2);
 		Assert.Equal(60, game.score);
 		Assert.Equal(1, TempData.current.droneRecord);
 	}
@@ -146,6 +161,7 @@ public class WeaponsTests : IDisposable
 		var close = CountryBall.getInnocentList().First(b => b != near && b != far);
 		close.StopAllCoroutines();
 		close.transform.up = close.transform.position = Quaternion.Euler(0, 6, 0) * near.transform.position;
+		Part(near); // shocked once all the same
 		Act("tap " + On(near), 0.1f);
 		Assert.InRange(near.hp, 0.5f, 0.52f);
 		Assert.InRange(close.hp, 0.5f, 0.52f);
@@ -191,6 +207,24 @@ public class WeaponsTests : IDisposable
 	}
 
 	[Fact]
+	public void BoomerangSwingsBetweenItsRadii()
+	{
+		var boomerang = Start<BoomerangSystem>("boomerang", ",\"soundVolume\":0");
+		Run(1);
+		var hold = Play.ScriptInput.Parse(Time.unscaledTime.ToString(CultureInfo.InvariantCulture) + " hold 640 360 4");
+		Play.Game.Run(1.5f, hold);
+		int atMin = 0;
+		for (int i = 0; i < 60; i++) // a swing in and out, held
+		{
+			Play.Game.Run(1 / 30f, hold);
+			var axis = Quaternion.AngleAxis(boomerang.targetAngle, Camera.main.transform.right) * -Camera.main.transform.forward;
+			if (Vector3.Angle(axis, boomerang.boomerang.position) * Mathf.Deg2Rad * game.planet.radius < boomerang.radiusMin + 0.5f)
+				atMin++;
+		}
+		Assert.InRange(atMin, 1, 20);
+	}
+
+	[Fact]
 	public void MagnetCollectsAVisibleCoinEveryFewSeconds()
 	{
 		var magnet = Start<Electromagnet>("magnet,tap");
@@ -231,6 +265,7 @@ public class WeaponsTests : IDisposable
 		var far = CountryBall.getInnocentList().First(b => b != near);
 		far.StopAllCoroutines();
 		far.transform.up = far.transform.position = Quaternion.Euler(0, 20, 0) * near.transform.position;
+		Part(near); // hit once all the same
 		Act("tap " + On(near), 1);
 		Assert.InRange(near.hp, 0.5f, 0.6f);
 		Assert.Equal(1, far.hp);
@@ -269,6 +304,16 @@ public class WeaponsTests : IDisposable
 	}
 
 	[Fact]
+	public void TroopersLandWithoutARangeCircle()
+	{
+		EngineLoop.FixedStep = 0.1f;
+		Start<TrooperSystem>("troopers").rangeCircle = null;
+		Run(1);
+		Act("tap 640 360", 6);
+		Assert.Equal(0, Vector3.Distance(UnityEngine.Object.FindObjectOfType<TrooperCountryBall>().transform.position, new Vector3(0, 0, -68)), 0);
+	}
+
+	[Fact]
 	public void LibertyStarChargesWhileHeldAndFiresInItsRange()
 	{
 		EngineLoop.FixedStep = 0.25f;
@@ -304,7 +349,7 @@ public class WeaponsTests : IDisposable
 		Assert.Equal(1, TempData.current.mcFreedomRecord);
 		Assert.True(game.happiness > 0.9f);
 		Assert.True(game.upperPanel.rightBall.transform.localScale.x > 1);
-		shop.damage(new DamageData { damage = 30 });
+		shop.damage(new DamageData { damage = 20 }); // exactly its hp
 		Run(0.5f);
 		Act("tap 640 360");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<McFreedom>());
