@@ -241,13 +241,15 @@ namespace Play
 			e.camera1 = Cam("camera1", t, new Vector3(0, 3, -10));
 			e.camera2 = Cam("camera2", t, new Vector3(0, 12, -30));
 			e.player = Ball("player", t, Vector3.zero);
-			// The world turning its back is shown with the second camera, the player's home with the first.
+			// The world turning its back is shown with the second camera, the player's home with the first; the first shot is home.
 			GameObject home = Common.Go("home", t), world = Common.Go("world", t);
 			Ball("china", world.transform, new Vector3(-8, 0, 8), "china");
 			Ball("russia", world.transform, new Vector3(8, 0, 8), "russia");
 			Common.Go("house", home.transform, new Vector3(0, 0, 4));
 			e.camera1.gameObject.AddComponent<bririnor.ActiveSync>().list = new[] { home };
 			e.camera2.gameObject.AddComponent<bririnor.ActiveSync>().list = new[] { world };
+			e.camera2.gameObject.SetActive(false);
+			world.SetActive(false);
 			RectTransform ui = Ui(t);
 			e.textBubble1 = Bubble("bubble1", ui, -300);
 			e.textBubble2 = Bubble("bubble2", ui, 300);

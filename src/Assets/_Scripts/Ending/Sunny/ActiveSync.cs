@@ -16,7 +16,7 @@ namespace bririnor
 
         private void OnEnable()
         {
-            if (frame != Time.frameCount) gameobjects.Clear();
+            if (frame != Time.frameCount) { gameobjects.Clear(); frame = Time.frameCount; }
             if (gameobjects.Contains(this)) return;
             gameobjects.Add(this);
 
@@ -26,7 +26,7 @@ namespace bririnor
 
         private void OnDisable()
         {
-            if (frame != Time.frameCount) gameobjects.Clear();
+            if (frame != Time.frameCount) { gameobjects.Clear(); frame = Time.frameCount; }
             if (gameobjects.Contains(this)) return;
             gameobjects.Add(this);
 
