@@ -181,6 +181,7 @@ public class WeaponsTests : IDisposable
 		Start<FireworkSystem>("fireworks");
 		Run(1);
 		var riot = Riot(Ball());
+		Part(riot.GetComponent<CountryBall>()); // hit once all the same
 		Run(0.1f);
 		game.happiness = 0.5f;
 		Act("tap " + On(riot));

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -39,9 +40,10 @@ public class FireworkSystem : PlayerWeapon
                 MusicSoundController.playSound(sound);
 
             var cols = Physics.OverlapSphere(hit.point, radius);
+            var hits = new HashSet<IHittable>();
             foreach (var col in cols) {
                 var obj = (IHittable)col.GetComponentInParent(typeof(IHittable));
-                if (obj != null) {
+                if (obj != null && hits.Add(obj)) {
                     var damageData = damage.clone();
                     damageData.direction = col.transform.position - hit.point;
                     GameController.DoDamageModify(this, damageData);

@@ -155,12 +155,13 @@ public class FlameThrowSystem : PlayerWeapon
 
                 DamageData currentDamage = damage.clone();
                 GameController.DoDamageModify(this, currentDamage);
+                HashSet<IHittable> hittables = new HashSet<IHittable>();
 
                 foreach (Collider c in allofColliders)
                 {
                     IHittable hittable = c.GetComponentInParent(typeof(IHittable)) as IHittable;
 
-                    if (hittable != null)
+                    if (hittable != null && hittables.Add(hittable))
                     {
                         hittable.damage(currentDamage);
                         MonoBehaviour mb = hittable as MonoBehaviour;
@@ -214,12 +215,13 @@ public class FlameThrowSystem : PlayerWeapon
 
         DamageData currentDamage = damage.clone();
         GameController.DoDamageModify(this, currentDamage);
+        HashSet<IHittable> hittables = new HashSet<IHittable>();
 
         foreach (Collider c in allofColliders)
         {
             IHittable hittable = c.GetComponentInParent(typeof(IHittable)) as IHittable;
 
-            if (hittable != null)
+            if (hittable != null && hittables.Add(hittable))
             {
                 hittable.damage(currentDamage);
                 MonoBehaviour mb = hittable as MonoBehaviour;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 
@@ -53,9 +54,10 @@ public class NuclearMissile : MonoBehaviour {
 			Destroy(gameObject, 0.5f);
 			Destroy(this);
 
+			var hits = new HashSet<IHittable>();
 			foreach(var hit in Physics.OverlapSphere(endPosition, effectiveRadius)){
 				var hittable = hit.GetComponentInParent(typeof(IHittable)) as IHittable;
-				if(hittable != null){
+				if(hittable != null && hits.Add(hittable)){
 					var finalDamage = damage.clone();
 					GameController.DoDamageModify(this, finalDamage);
 					finalDamage.direction = (hit.transform.position - transform.position).normalized * bounce;

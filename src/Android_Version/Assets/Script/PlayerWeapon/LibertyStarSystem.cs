@@ -267,10 +267,11 @@ public class LibertyStarSystem : PlayerWeapon
 				var damageCurrent = shootDamage.clone();
 
 				GameController.DoDamageModify(this, damageCurrent);
+				var hitObjects = new HashSet<IHittable>();
 				foreach (var i in Physics.OverlapSphere(hitInfo.point, damageRange))
 				{
 					var hitObject = i.GetComponentInParent(typeof(IHittable)) as IHittable;
-					if(hitObject != null)
+					if(hitObject != null && hitObjects.Add(hitObject))
 					{
 						hitObject.damage(damageCurrent);
 					}
