@@ -13,10 +13,11 @@ public class WallTests : IDisposable
 {
 	static WallGameController game;
 
-	static T Start<T>(string scene) where T : GameController
+	// A development build by default, for the mode's debug keys.
+	static T Start<T>(string scene, bool dev = true) where T : GameController
 	{
 		EngineLoop.FixedStep = 0.1f;
-		Play.Game.Start(scene, 1, Path.Combine(Path.GetTempPath(), "wall-" + Guid.NewGuid()), false);
+		Play.Game.Start(scene, 1, Path.Combine(Path.GetTempPath(), "wall-" + Guid.NewGuid()), dev);
 		Run(0.1f);
 		return (T)GameController.instance;
 	}
@@ -26,7 +27,7 @@ public class WallTests : IDisposable
 	static void Run(float seconds, string script = "") { Play.Game.Run(seconds, Play.ScriptInput.Parse(script)); }
 	static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
 	static float WallHp() { return (float)Field(game, "wallHp"); }
-	// Spawns with the mode's keys (A: immigrant, D: paying immigrant, S: UFO, F: cannon), during the tutorial's quiet.
+	// Spawns with the mode's debug keys (A: immigrant, D: paying immigrant, S: UFO, F: cannon), during the tutorial's quiet.
 	static void Spawn(string keys) { Run(0.5f, string.Concat(keys.Select((k, i) => (Time.unscaledTime + 0.1f * i).ToString(CultureInfo.InvariantCulture) + " key " + k + ";"))); }
 	static void Until(Func<bool> done, float max) { for (float t = 0; t < max && !done(); t += 0.1f) Run(0.1f); }
 	static CountryBall Immigrant(bool money) { return ImmigrantBehaviour.list.Single(i => i.money == money).GetComponentInParent<CountryBall>(); }
@@ -79,6 +80,16 @@ public class WallTests : IDisposable
 		Assert.True(WallHp() <= hp - 5, "the cannon's tacos and the UFO's ray wear the wall down");
 		Assert.Equal(WallHp() / game.wallHpMax, game.uiLibrary.wallBar.value, 3);
 		Assert.Equal(1 - game.uiLibrary.wallBar.value, game.wallRenderer.material.GetFloat("_Destruction"), 3);
+	}
+
+	[Fact]
+	public void TheDebugKeysSpawnNothingInAReleaseBuild()
+	{
+		game = Start<WallGameController>("wall", dev: false);
+		Spawn("DASF");
+		Assert.Empty(ImmigrantBehaviour.list);
+		Assert.Empty(SombreroUFO.list);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<MexicanCannon>());
 	}
 
 	[Fact]
@@ -138,5 +149,45 @@ public class WallTests : IDisposable
 		Assert.False(ufo);
 		Assert.Equal(game.wallHpMax, WallHp());
 		Assert.Equal(1, TempData.current.crisisFixedRecord);
+	}
+
+	[Fact]
+	public void AUFOWhoseTargetIsGoneInTheLastFrameOfItsChargeDoesNotShoot()
+	{
+		game = Start<WallGameController>("wall");
+		Spawn("S");
+		SombreroUFO ufo = SombreroUFO.list.Single();
+		Until(() => Field(ufo, "attackingTarget") as Ally, 20);
+		EngineLoop.FixedStep = 0.25f; // the charge's second in four frames
+		int frames = 0;
+		EngineLoop.FrameHooks += () => { if (++frames == 3) UnityEngine.Object.Destroy(game.us.gameObject); }; // after the charge's check
+		Run(2);
+		Assert.False(ufo.deathRay.enabled);
+		Assert.Equal(game.wallHpMax, WallHp());
+	}
+
+	[Fact]
+	public void ACannonWhoseTargetLeftItsRangeBeforeTheShotFiresNoTaco()
+	{
+		game = Start<WallGameController>("wall");
+		Spawn("F");
+		var cannon = UnityEngine.Object.FindObjectOfType<MexicanCannon>();
+		Until(() => cannon.GetComponent<Animation>().IsPlaying("cannon_fire"), 40);
+		game.us.transform.position = -game.us.transform.position; // out of the cannon's range before its shot
+		Run(3);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<MexicanCannonTaco>());
+	}
+
+	[Fact]
+	public void ATacoHitsOnlyWithinItsRange()
+	{
+		game = Start<WallGameController>("wall");
+		Vector3 us = game.us.transform.position;
+		foreach (Vector3 at in new[] { Quaternion.Euler(0, 0, 10) * us, us }) // 12 from the US ball, beyond the range, then on it
+		{
+			UnityEngine.Object.Instantiate(game.cannonSource.tacoSource, Quaternion.Euler(0, 0, 40) * us, Quaternion.identity).shootTo(at, null);
+			Run(2);
+		}
+		Assert.Equal(game.wallHpMax - game.cannonSource.tacoSource.damage.damage, WallHp());
 	}
 }

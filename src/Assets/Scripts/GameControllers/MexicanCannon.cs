@@ -155,6 +155,9 @@ public class MexicanCannon : MonoBehaviour, IHittable
 
     public void onShoot()
     {
+        if (target == null)
+            return;
+
         MusicSoundController.playSound(shotSFX);
 
         shootParticle.Play();

@@ -43,7 +43,7 @@ public class MexicanCannonTaco : Projectile
         MusicSoundController.playSound(hitSFX);
 
         var wallController = GameController.getInstance<WallGameController>();
-        var list = Physics.OverlapSphere(transform.position, 20);
+        var list = Physics.OverlapSphere(transform.position, range);
         for (int i = 0; i < list.Length; i++)
         {
             var collider = list[i];

@@ -134,19 +134,19 @@ public class WallGameController : GameController
 		}
 
 		wallRenderer.material.SetFloat("_Destruction", 1 - wallHp / wallHpMax);
-		if (Input.GetKeyDown(KeyCode.A))
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.A))
 		{
 			spawnCountry();
 		}
-		if (Input.GetKeyDown(KeyCode.D))
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.D))
 		{
 			spawnCountry(true);
 		}
-		if (Input.GetKeyDown(KeyCode.S))
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.S))
 		{
 			spawnUFO();
 		}
-		if (Input.GetKeyDown(KeyCode.F))
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.F))
 		{
 			spawnCannon();
 		}

@@ -100,7 +100,7 @@ public class SombreroUFO : MonoBehaviour, IHittable
         }
 
         float time = 0;
-        while (time < 1f)
+        while (time < 1f || target == null)
         {
             ufoRenderer.material.SetTextureOffset("_EmmTex", new Vector2(0, -time));
 
