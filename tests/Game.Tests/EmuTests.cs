@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,13 +11,13 @@ public class EmuTests : IDisposable
 {
 	static EmuGameController game;
 
-	static void Start(string scene, int seed = 2, float step = 0.1f, bool skipTutor = true)
+	static void Start(string scene, int seed = 2, float step = 0.1f, bool skipTutor = true, bool dev = false)
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "emu-" + Guid.NewGuid());
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), skipTutor ? "{\"skipTutor\":1}" : "{}");
 		EngineLoop.FixedStep = step;
-		Play.Game.Start(scene, seed, dir, false);
+		Play.Game.Start(scene, seed, dir, dev);
 		game = GameController.instance as EmuGameController;
 	}
 
@@ -58,6 +59,40 @@ public class EmuTests : IDisposable
 		Assert.False(emulk);
 		Assert.True(game.score >= score + 100);
 		Assert.True(TempData.current.emuKillRecord > kills);
+	}
+
+	[Fact]
+	public void TwoHitsInOneFrameKillAnEmuOrANestOnceAndTheEmulkDiesAtZero()
+	{
+		Start("emu");
+		Run(1);
+		Vector3 at = FarmArea.list[0].transform.position;
+		var emu = UnityEngine.Object.Instantiate(game.emuNestSource.emuSource, at, Quaternion.FromToRotation(Vector3.up, at));
+		var nest = UnityEngine.Object.Instantiate(game.emuNestSource);
+		var emulk = UnityEngine.Object.Instantiate(game.emuNestSource.emulkSource, at, Quaternion.FromToRotation(Vector3.up, at));
+		Run(0.1f);
+		int score = game.score, kills = TempData.current.emuKillRecord;
+		foreach (IHittable target in new IHittable[] { emu, emu, nest, nest })
+			target.damage(new DamageData { damage = 5 });
+		for (int i = 0; i < emulk.hpMax; i++) emulk.damage(new DamageData { damage = 1 });
+		Assert.Equal(Emulk.Action.Die, emulk.action);
+		Run(0.2f);
+		Assert.False(emu || nest);
+		Assert.Equal(score + emu.score + nest.score, game.score);
+		Assert.Equal(kills + 2, TempData.current.emuKillRecord);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheDebugKeysHatchTheEmulkAndSpeakOnlyInADevelopmentBuild(bool dev)
+	{
+		Start("emu", dev: dev);
+		RunUntil(() => game.uiLibrary.nestNumber.text == "1", 30);
+		string now = Time.unscaledTime.ToString(CultureInfo.InvariantCulture);
+		Run(0.3f, now + " key T; " + now + " key R");
+		Assert.Equal(dev, Emulk.list.Count == 1);
+		Assert.Equal(dev, UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text.StartsWith("test ")));
 	}
 
 	[Fact]

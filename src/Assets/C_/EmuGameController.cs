@@ -101,10 +101,10 @@ public class EmuGameController : GameController {
 			return;
 		}
 		base.Update ();
-		if (Input.GetKeyDown (KeyCode.T) &&nests.Count>0) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.T) &&nests.Count>0) {
 			nests [UnityEngine.Random.Range (0, nests.Count)].spawnEmu (true);
 		}
-		if (Input.GetKeyDown (KeyCode.R)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.R)) {
 			GameController.instance.npcSpeak.countrySpeak (testTexutrel,"test "+Time.frameCount );
 		}
 		if (score > emulkStartScore) {

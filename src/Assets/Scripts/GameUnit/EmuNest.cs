@@ -118,6 +118,7 @@ public class EmuNest : MonoBehaviour, IHittable
 
     public void damage(DamageData damageData)
     {
+        if (hp <= 0) return;
         var num = 2;
         hp -= damageData.damage;
         if (hp <= 0)

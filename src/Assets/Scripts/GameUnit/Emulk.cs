@@ -213,7 +213,7 @@ public class Emulk : MonoBehaviour, IHittable
         if (action == Action.Die) return;
         hp -= damageData.damage;
 
-        if (hp < 0)
+        if (hp <= 0)
         {
             TempData.current.crisisFixedRecord ++;
             action = Action.Die;

@@ -200,6 +200,7 @@ public class EmuEntity : MonoBehaviour, IHittable {
 
     public void damage(DamageData damageData)
     {
+        if (hp <= 0) return;
         int dropAmount = 2;
 
         hp -= damageData.damage;
