@@ -80,7 +80,7 @@ public class Alien : MonoBehaviour, IHittable {
 		}
 		innocents.Sort((x, y) => ((float) x[1]).CompareTo(y[1]));
 
-		CountryBall target = innocents[UnityEngine.Random.Range(2, 6)][0] as CountryBall;
+		CountryBall target = innocents.Count == 0 ? null : innocents[UnityEngine.Random.Range(Math.Min(2, innocents.Count - 1), Math.Min(6, innocents.Count))][0] as CountryBall;
 		int counter = 0;
 		float time = 0;
 

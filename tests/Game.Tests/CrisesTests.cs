@@ -148,6 +148,21 @@ public class CrisesTests : IDisposable
 	}
 
 	[Fact]
+	public void AlienHuntsAmongTheFewBallsLeft()
+	{
+		Start("test");
+		Run(0.3f);
+		foreach (var ball in CountryBall.list.Skip(2).ToList()) UnityEngine.Object.Destroy(ball.gameObject);
+		Run(0.1f);
+		Spawn("alien");
+		var alien = UnityEngine.Object.FindObjectOfType<Alien>();
+		foreach (var ball in Around(alien.transform, 12, 2)) ball.StopAllCoroutines();
+		bool beamed = false;
+		for (int i = 0; i < 30; i++) { Run(0.1f); beamed |= alien.suckLight.activeSelf; }
+		Assert.True(beamed);
+	}
+
+	[Fact]
 	public void BombVestExplodesOnItsTimerAndKillsItsNeighbours()
 	{
 		var ball = Sandbox("bomb_vest").GetComponent<CountryBall>();
