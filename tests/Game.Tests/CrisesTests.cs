@@ -296,7 +296,7 @@ public class CrisesTests : IDisposable
 		float happiness = game.happiness;
 		Hit(ball, "tap", 3);
 		Assert.Equal(0.25f, ro.hp, 3);
-		Hit(ball, "tap", 1);
+		Hit(ball, "tap", 2); // the second in the same frame counts no more
 		Run(0.2f);
 		Assert.Null(ball.GetComponentInChildren(behaviour));
 		Assert.True(ball.isInnocent() && ball.hp == 1);

@@ -266,6 +266,11 @@ public class WeaponsTests : IDisposable
 		Act("tap 500 360", 2);
 		Assert.True(trooper.transform.position.x < -10);
 		Assert.Equal(1, TempData.current.troopersRecord);
+		int corpses = UnityEngine.Object.FindObjectsOfType<Corpse>().Length;
+		for (int i = 0; i < 2; i++) trooper.damage(new DamageData { damage = 99 }); // two blows in one frame
+		Run(0.1f);
+		Assert.False(trooper);
+		Assert.Equal(corpses + 1, UnityEngine.Object.FindObjectsOfType<Corpse>().Length);
 	}
 
 	[Fact]

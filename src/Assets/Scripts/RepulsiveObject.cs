@@ -33,6 +33,7 @@ public class RepulsiveObject : MonoBehaviour {
     }
 
     public void damage(float value) {
+        if (hp <= 0) return;
         hp -= value;
         if (hp <= 0) {
             GameController.instance.score += data.score;

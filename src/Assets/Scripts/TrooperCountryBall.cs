@@ -192,6 +192,7 @@ public class TrooperCountryBall : CountryBallBase,IHittable {
 			print(corpse);
 			corpse.transform.position = transform.position.normalized*GameController.instance.planet.radius;
 			corpse.transform.rotation = transform.rotation;
+			working = false;
 			Destroy(gameObject);
 		}
 		else
