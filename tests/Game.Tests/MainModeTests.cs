@@ -83,6 +83,24 @@ public class MainModeTests : IDisposable
 		Assert.NotEqual("before", ball.test);
 	}
 
+	[Fact]
+	public void BallTurnsToItsNewHeadingThroughALongFrame()
+	{
+		Start(step: 1 / 60f);
+		Run(0.5f);
+		var ball = CountryBall.list[0];
+		ball.StopAllCoroutines();
+		Quaternion was = ball.transform.rotation;
+		UnityEngine.Random.InitState(7);
+		int turn = UnityEngine.Random.Range(0, 360);
+		UnityEngine.Random.InitState(7);
+		ball.currentCoroutine = ball.StartCoroutine("doRotate");
+		Run(28 / 60f);
+		EngineLoop.FixedStep = 1 / 3f; // a long frame past the end of its jump clip
+		Run(1 / 3f);
+		Assert.Equal(0, Quaternion.Angle(was * Quaternion.Euler(0, turn, 0), ball.transform.rotation), 0);
+	}
+
 	[Theory]
 	[InlineData(0)]
 	[InlineData(1)]

@@ -133,7 +133,7 @@ public class CountryBall : CountryBallBase, IHittable {
 			destroying = toolInHand;
 		}
 		foreach (var i in GetComponents <RepulsiveObject> ()) {
-			if (i.relative is ObjectData) {
+			if (i.relative is ObjectData && i.relative == destroying) {
 				Destroy (i);
 			}
 		}
@@ -235,7 +235,7 @@ public class CountryBall : CountryBallBase, IHittable {
 		var lastQangle = Quaternion.Angle (faceQ, transform.rotation);
 		while (delayTimer > 0) {
 			delayTimer -= Time.deltaTime;
-			transform.rotation = Quaternion.RotateTowards (transform.rotation, faceQ, lastQangle / delayTimer * Time.deltaTime);
+			transform.rotation = Quaternion.RotateTowards (transform.rotation, faceQ, lastQangle / Mathf.Max (delayTimer, Time.deltaTime) * Time.deltaTime);
 			yield return null;
 		}
 		while (GetComponent <Animation> ().isPlaying) {
