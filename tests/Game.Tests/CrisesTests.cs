@@ -94,6 +94,7 @@ public class CrisesTests : IDisposable
 		Assert.Equal(GameController.getCrisisList().Length, UnityEngine.Object.FindObjectOfType<Satellite>().particles.particleCount);
 		Act("key Space");
 		Assert.Equal(0, Time.timeScale);
+		Assert.False(float.IsNaN(game.upperPanel.happinessBar.value)); // the happiness per second holds while paused
 		Act("key Space");
 		Assert.Equal(1, Time.timeScale);
 	}

@@ -86,7 +86,7 @@ public class TestGameController : GameController
 
         if (happinessPerSecond)
         {
-            upperPanel.happinessBar.value = 1.0f - (1.0f - happiness) / Time.deltaTime;
+            if (Time.deltaTime > 0) upperPanel.happinessBar.value = 1.0f - (1.0f - happiness) / Time.deltaTime;
             happiness = 1.0f;
         }
         else
