@@ -128,5 +128,7 @@ public class Cyclone : MonoBehaviour, IHittable
     void OnDestroy()
     {
         GameController.unregisterCrisis(this);
+        Destroy(centerAreaMaterial);
+        Destroy(edgeAreaMaterial);
     }
 }

@@ -231,6 +231,7 @@ public class CrisesTests : IDisposable
 	public void CycloneBlowsBallsAwayAndCalmsDownUnderShots()
 	{
 		var cyclone = Sandbox("cyclone").GetComponent<Cyclone>();
+		var material = cyclone.centerArea.sharedMaterial;
 		Run(0.1f);
 		var ball = CountryBall.list[0];
 		Put(ball, cyclone.transform.position + cyclone.transform.forward * 10);
@@ -241,6 +242,7 @@ public class CrisesTests : IDisposable
 		Assert.Equal(150, game.score);
 		Run(4.2f);
 		Assert.False(cyclone);
+		Assert.False(material); // its own copy goes with it
 	}
 
 	[Fact]

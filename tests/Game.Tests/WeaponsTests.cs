@@ -247,6 +247,11 @@ public class WeaponsTests : IDisposable
 		Assert.InRange(ball.hp, 0.5f, 0.55f);
 		Assert.Equal("tomato_splash", ball.renderer.sharedMaterials.Last().mainTexture.name);
 		Assert.Equal(1, TempData.current.tomatoRecord);
+		var splash = ball.renderer.sharedMaterials.Last();
+		Riot(ball); // the marked ball is drawn again
+		Run(0.1f);
+		Assert.False(splash);
+		Assert.Equal("tomato_splash", ball.renderer.sharedMaterials.Last().mainTexture.name);
 	}
 
 	[Fact]

@@ -53,6 +53,7 @@ public class CountryBallBase : MonoBehaviour
 	protected bool isInited;
 	protected Dictionary<Transform, TransformData> transformList = new Dictionary<Transform, TransformData>();
 	protected List<GameObject> extras = new List<GameObject>();
+	protected List<Material> additionMaterials = new List<Material>();
 
 	public bool devMarker;
 	
@@ -250,6 +251,7 @@ public class CountryBallBase : MonoBehaviour
 			Resources.Load<Material>("Material/FaceAddition")
 		);
 		material.mainTexture = texture;
+		additionMaterials.Add(material);
 		return material;
 	}
 
@@ -267,6 +269,9 @@ public class CountryBallBase : MonoBehaviour
 			Destroy(extra);
 		}
 		extras.Clear();
+		foreach (var material in additionMaterials)
+			Destroy(material);
+		additionMaterials.Clear();
 
 		var materials = new List<Material>();
 		materials.Add(flagMaterial);
