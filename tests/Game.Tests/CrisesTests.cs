@@ -287,6 +287,16 @@ public class CrisesTests : IDisposable
 		Assert.Equal(80, game.score);
 	}
 
+	[Fact]
+	public void LitteringScattersItsRubbishWithinItsRadius()
+	{
+		Start("test");
+		Run(0.3f);
+		for (int i = 0; i < 5; i++) Spawn("littering");
+		Assert.All(UnityEngine.Object.FindObjectsOfType<Littering>(), l => Assert.All(l.rubbishList, r =>
+			Assert.InRange(Vector3.Angle(r.transform.position, l.transform.position) / 360 * 2 * Mathf.PI * game.planet.radius, 0, l.maxRadius)));
+	}
+
 	[Theory]
 	[InlineData("rioter", typeof(Rioter), 60)]
 	public void DepressedBallCrisisIsSolvedByTapsForItsReward(string crisis, Type behaviour, int score)

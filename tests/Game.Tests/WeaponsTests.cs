@@ -129,7 +129,10 @@ public class WeaponsTests : IDisposable
 		Act("tap " + On(ball));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Drone>());
 		Assert.Contains(Said(), Quips("drone"));
+		Vector3 flown = Vector3.zero;
+		EngineLoop.FrameHooks += () => { var m = UnityEngine.Object.FindObjectOfType<TinyMissile>(); if (m) flown = m.transform.position; };
 		Run(1.5f);
+		Assert.Equal(0, Vector3.Distance(flown, UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "tinyExplosion(Clone)").transform.position), 2); // the missile reaches its blast
 		Assert.Equal(60, game.score);
 		Assert.Equal(1, TempData.current.droneRecord);
 	}

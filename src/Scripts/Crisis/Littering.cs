@@ -20,7 +20,7 @@ public class Littering : MonoBehaviour {
 		transform.position = normal * GameController.instance.planet.radius;
 		for (var i = 0; i < number; i++) {
 			var rubbish = Instantiate(rubbishSources[Random.Range(0, rubbishSources.Length)]);
-			var rot = Quaternion.FromToRotation(Vector3.up, normal) * Quaternion.Euler(Random.Range(-radius, radius), Random.Range(0, 360), 0);
+			var rot = Quaternion.FromToRotation(Vector3.up, normal) * Quaternion.Euler(Random.Range(-scatterAngle, scatterAngle), Random.Range(0, 360), 0);
 			rubbish.transform.parent = transform;
 			rubbish.transform.rotation = rot;
 			rubbish.transform.position = rot * Vector3.up * (GameController.instance.planet.radius*Mathf.PI*2 - 2);

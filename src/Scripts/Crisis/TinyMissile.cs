@@ -14,7 +14,7 @@ public class TinyMissile: MonoBehaviour {
 		transform.position = startPos;
 		var pass = 0.0f;
 		DOTween.To(() => pass, (pNewValue)=> {
-			transform.position = Vector3.Lerp(Vector3.Lerp(startPos, controlPos, pass), Vector3.Lerp(controlPos, endPos, pass), pass);
+			transform.position = Vector3.Lerp(Vector3.Lerp(startPos, controlPos, pNewValue), Vector3.Lerp(controlPos, endPos, pNewValue), pNewValue);
 			pass = pNewValue;
 		}, 1, duration).SetEase(Ease.Linear).OnComplete(() => {
 			var effect = Instantiate(hitEffectSource);
