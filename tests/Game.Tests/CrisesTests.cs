@@ -94,6 +94,7 @@ public class CrisesTests : IDisposable
 		Assert.Equal(GameController.getCrisisList().Length, UnityEngine.Object.FindObjectOfType<Satellite>().particles.particleCount);
 		Act("key Space");
 		Assert.Equal(0, Time.timeScale);
+		Assert.False(float.IsNaN(game.upperPanel.happinessBar.value)); // the happiness per second holds while paused
 		Act("key Space");
 		Assert.Equal(1, Time.timeScale);
 	}
@@ -145,6 +146,21 @@ public class CrisesTests : IDisposable
 		for (int i = 0; i < 40; i++) { Run(0.1f); beamed |= alien.suckLight.activeSelf; }
 		Assert.True(beamed);
 		Assert.All(CountryBall.list, b => Assert.Equal(1, b.hp));
+	}
+
+	[Fact]
+	public void AlienHuntsAmongTheFewBallsLeft()
+	{
+		Start("test");
+		Run(0.3f);
+		foreach (var ball in CountryBall.list.Skip(2).ToList()) UnityEngine.Object.Destroy(ball.gameObject);
+		Run(0.1f);
+		Spawn("alien");
+		var alien = UnityEngine.Object.FindObjectOfType<Alien>();
+		foreach (var ball in Around(alien.transform, 12, 2)) ball.StopAllCoroutines();
+		bool beamed = false;
+		for (int i = 0; i < 30; i++) { Run(0.1f); beamed |= alien.suckLight.activeSelf; }
+		Assert.True(beamed);
 	}
 
 	[Fact]
@@ -215,6 +231,7 @@ public class CrisesTests : IDisposable
 	public void CycloneBlowsBallsAwayAndCalmsDownUnderShots()
 	{
 		var cyclone = Sandbox("cyclone").GetComponent<Cyclone>();
+		var material = cyclone.centerArea.sharedMaterial;
 		Run(0.1f);
 		var ball = CountryBall.list[0];
 		Put(ball, cyclone.transform.position + cyclone.transform.forward * 10);
@@ -225,6 +242,7 @@ public class CrisesTests : IDisposable
 		Assert.Equal(150, game.score);
 		Run(4.2f);
 		Assert.False(cyclone);
+		Assert.False(material); // its own copy goes with it
 	}
 
 	[Fact]
@@ -277,6 +295,16 @@ public class CrisesTests : IDisposable
 		Assert.Equal(80, game.score);
 	}
 
+	[Fact]
+	public void LitteringScattersItsRubbishWithinItsRadius()
+	{
+		Start("test");
+		Run(0.3f);
+		for (int i = 0; i < 5; i++) Spawn("littering");
+		Assert.All(UnityEngine.Object.FindObjectsOfType<Littering>(), l => Assert.All(l.rubbishList, r =>
+			Assert.InRange(Vector3.Angle(r.transform.position, l.transform.position) / 360 * 2 * Mathf.PI * game.planet.radius, 0, l.maxRadius)));
+	}
+
 	[Theory]
 	[InlineData("rioter", typeof(Rioter), 60)]
 	public void DepressedBallCrisisIsSolvedByTapsForItsReward(string crisis, Type behaviour, int score)
@@ -289,7 +317,7 @@ public class CrisesTests : IDisposable
 		float happiness = game.happiness;
 		Hit(ball, "tap", 3);
 		Assert.Equal(0.25f, ro.hp, 3);
-		Hit(ball, "tap", 1);
+		Hit(ball, "tap", 2); // the second in the same frame counts no more
 		Run(0.2f);
 		Assert.Null(ball.GetComponentInChildren(behaviour));
 		Assert.True(ball.isInnocent() && ball.hp == 1);

@@ -142,9 +142,12 @@ public class WeaponsTests : IDisposable
 		Act("tap " + On(ball));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Drone>());
 		Assert.Contains(Said(), Quips("drone"));
+		Vector3 flown = Vector3.zero;
+		EngineLoop.FrameHooks += () => { var m = UnityEngine.Object.FindObjectOfType<TinyMissile>(); if (m) flown = m.transform.position; };
 		Run(1);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TinyMissile>()); // it fires past its shootTiming of the flight
 		Run(2);
+		Assert.Equal(0, Vector3.Distance(flown, UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "tinyExplosion(Clone)").transform.position), 2); // the missile reaches its blast
 		Assert.Equal(60, game.score);
 		Assert.Equal(1, TempData.current.droneRecord);
 	}
@@ -283,6 +286,11 @@ public class WeaponsTests : IDisposable
 		Assert.InRange(ball.hp, 0.5f, 0.55f);
 		Assert.Equal("tomato_splash", ball.renderer.sharedMaterials.Last().mainTexture.name);
 		Assert.Equal(1, TempData.current.tomatoRecord);
+		var splash = ball.renderer.sharedMaterials.Last();
+		Riot(ball); // the marked ball is drawn again
+		Run(0.1f);
+		Assert.False(splash);
+		Assert.Equal("tomato_splash", ball.renderer.sharedMaterials.Last().mainTexture.name);
 	}
 
 	[Fact]
@@ -302,6 +310,11 @@ public class WeaponsTests : IDisposable
 		Act("tap 500 360", 2);
 		Assert.True(trooper.transform.position.x < -10);
 		Assert.Equal(1, TempData.current.troopersRecord);
+		int corpses = UnityEngine.Object.FindObjectsOfType<Corpse>().Length;
+		for (int i = 0; i < 2; i++) trooper.damage(new DamageData { damage = 99 }); // two blows in one frame
+		Run(0.1f);
+		Assert.False(trooper);
+		Assert.Equal(corpses + 1, UnityEngine.Object.FindObjectsOfType<Corpse>().Length);
 	}
 
 	[Fact]
