@@ -177,10 +177,11 @@ public class Kaiju : MonoBehaviour, IHittable
         if (blowParticle.isEmitting)
         {
             var hits = Physics.SphereCastAll(parts.beamPoint.position + parts.beamPoint.forward * blowRadius, blowRadius, parts.beamPoint.forward, blowDistance);
+            var blown = new HashSet<CountryBall>();
             foreach (var hit in hits)
             {
                 var ball = hit.collider.GetComponentInParent<CountryBall>();
-                if (ball)
+                if (ball && blown.Add(ball))
                 {
                     var damageData = damageShoot.clone();
                     damageData.sender = this;

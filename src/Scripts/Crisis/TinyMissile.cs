@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 
@@ -25,9 +26,10 @@ public class TinyMissile: MonoBehaviour {
 			if (sender == null) {
 				GameController.DoDamageModify(this, newDamage);
 			}
+			var hits = new HashSet<IHittable>();
 			foreach (var collider in colliders) {
 				var t = collider.GetComponentInParent<IHittable>();
-				if (t != null) {
+				if (t != null && hits.Add(t)) {
 					t.damage(newDamage);
 				}
 			}

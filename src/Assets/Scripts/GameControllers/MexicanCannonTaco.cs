@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class MexicanCannonTaco : Projectile
@@ -44,13 +45,14 @@ public class MexicanCannonTaco : Projectile
 
         var wallController = GameController.getInstance<WallGameController>();
         var list = Physics.OverlapSphere(transform.position, range);
+        var allies = new HashSet<IHittable>();
         for (int i = 0; i < list.Length; i++)
         {
             var collider = list[i];
 
             var ally = collider.GetComponentInParent(typeof(IHittable)) as IHittable;
 
-            if (ally != null)
+            if (ally != null && allies.Add(ally))
             {
                 if (wallController && wallController.us.gameObject == ((MonoBehaviour)ally).gameObject)
                 {
