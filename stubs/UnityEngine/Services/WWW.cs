@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		readonly string url;
 		byte[] data;
