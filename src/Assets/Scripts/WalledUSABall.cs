@@ -107,7 +107,7 @@ public class WalledUSABall : CountryBallBase, IHittable
                 }
             }
         }
-        if ((bool)target)
+        if (target)
         {
             if (!animationSetting.animation.isPlaying || !animationSetting.animation.IsPlaying(animationSetting.shoot.name))
             {

@@ -26,7 +26,7 @@ public class TestGameController : GameController
 
         foreach (CrisisData crisis in crisisArray)
         {
-            Button newButton = Instantiate(uiLibrary.crisisButton) as Button;
+            Button newButton = Instantiate(uiLibrary.crisisButton);
             newButton.gameObject.SetActive(true);
             newButton.transform.parent = uiLibrary.crisisButton.transform.parent;
             newButton.transform.localScale = Vector3.one;
@@ -44,14 +44,14 @@ public class TestGameController : GameController
             availableWeapons = new PlayerWeapon[forceUseWeaponList.Length];
             for (int w = 0; w < forceUseWeaponList.Length; w++)
             {
-                availableWeapons[w] = Instantiate(forceUseWeaponList[w].entity) as PlayerWeapon;
+                availableWeapons[w] = Instantiate(forceUseWeaponList[w].entity);
             }
         }
         else {
             availableWeapons = new PlayerWeapon[MainData.weaponSelectedList.Count];
             for (int w = 0; w < MainData.weaponSelectedList.Count; w++)
             {
-                availableWeapons[w] = Instantiate(MainData.weaponSelectedList[w].entity) as PlayerWeapon;
+                availableWeapons[w] = Instantiate(MainData.weaponSelectedList[w].entity);
             }
         }
 
@@ -129,7 +129,7 @@ public class TestGameController : GameController
                 GameObject source = currentCrisis.source as GameObject;
 
                 // 목표 설정
-                GameObject crisis = Instantiate(source) as GameObject;
+                GameObject crisis = Instantiate(source);
                 crisis.name = currentCrisis.name;
 
                 RepulsiveObject ro = crisis.AddComponent<RepulsiveObject>();
@@ -141,7 +141,7 @@ public class TestGameController : GameController
                 GameObject source = currentCrisis.source as GameObject;
 
                     // 목표 설정
-                GameObject crisis = Instantiate(source) as GameObject;
+                GameObject crisis = Instantiate(source);
                 crisis.name = currentCrisis.name;
 
                 var outerSphere = Quaternion.FromToRotation(Vector3.up, -Camera.main.transform.position) * Quaternion.Euler(UnityEngine.Random.Range(-90f, +90f), UnityEngine.Random.Range(-90f, +90f), 0);
