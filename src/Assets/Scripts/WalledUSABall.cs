@@ -95,14 +95,14 @@ public class WalledUSABall : CountryBallBase, IHittable
         hp = Mathf.Min(hpMax, hp + Time.deltaTime / hpRecoverTime);
         Transform target = null;
         float minAngle = 99999f;
-        foreach (ImmigrantBehaviour counter in ImmigrantBehaviour.list)
+        foreach (ImmigrantBehaviour immigrant in ImmigrantBehaviour.list)
         {
-            if (!counter.money)
+            if (!immigrant.money)
             {
-                float vectorAngle = Vector3.Angle(counter.transform.position, base.transform.position);
+                float vectorAngle = Vector3.Angle(immigrant.transform.position, base.transform.position);
                 if (vectorAngle < minAngle && vectorAngle < attackRange)
                 {
-                    target = counter.transform;
+                    target = immigrant.transform;
                     minAngle = vectorAngle;
                 }
             }
@@ -112,9 +112,9 @@ public class WalledUSABall : CountryBallBase, IHittable
             if (!animationSetting.animation.isPlaying || !animationSetting.animation.IsPlaying(animationSetting.shoot.name))
             {
                 animationSetting.animation.Play(animationSetting.shoot.name);
-                Vector3 vector = gunDamage.direction = (target.position - base.transform.position).normalized * shootBounce;
-                vector.y = 0f;
-                base.transform.DORotateQuaternion(Quaternion.LookRotation(vector), 0.1f);
+                Vector3 lookDirection = gunDamage.direction = (target.position - base.transform.position).normalized * shootBounce;
+                lookDirection.y = 0f;
+                base.transform.DORotateQuaternion(Quaternion.LookRotation(lookDirection), 0.1f);
                 attackTarget = target.GetComponentInParent<IHittable>();
             }
         }
@@ -170,11 +170,11 @@ public class WalledUSABall : CountryBallBase, IHittable
 
     private void OnDrawGizmosSelected()
     {
-        for (int range = 0; range < 24; range++)
+        for (int i = 0; i < 24; i++)
         {
-            Vector3 vector = Quaternion.Euler(attackRange, 360 * range / 24, 0f) * Vector3.up * GameController.instance.planet.radius;
-            Vector3 vector2 = Quaternion.Euler(attackRange, 360 * (range + 1) / 24, 0f) * Vector3.up * GameController.instance.planet.radius;
-            Gizmos.DrawLine(vector, vector2);
+            Vector3 from = Quaternion.Euler(attackRange, 360 * i / 24, 0f) * Vector3.up * GameController.instance.planet.radius;
+            Vector3 to = Quaternion.Euler(attackRange, 360 * (i + 1) / 24, 0f) * Vector3.up * GameController.instance.planet.radius;
+            Gizmos.DrawLine(from, to);
         }
     }
 }
