@@ -76,19 +76,19 @@ public class WallGameController : GameController
 
 	IEnumerator clearCheat()
 	{
-		DamageData zz = new DamageData();
-		zz.damage = 0.5f;
-		zz.sender = this;
+		DamageData cheatDamage = new DamageData();
+		cheatDamage.damage = 0.5f;
+		cheatDamage.sender = this;
 		while (true)
 		{
 
-			Collider[] cs = Physics.OverlapSphere(Vector3.down * GameController.instance.planet.radius, cheatClearRadius, 1 << LayerMask.NameToLayer("Objects"));
-			foreach (Collider c in cs)
+			Collider[] colliders = Physics.OverlapSphere(Vector3.down * GameController.instance.planet.radius, cheatClearRadius, 1 << LayerMask.NameToLayer("Objects"));
+			foreach (Collider c in colliders)
 			{
 				var component = c.GetComponentInParent(typeof(IHittable)) as IHittable;
 				if (component != null && c.GetComponentInParent<Ally>())
 				{
-					component.damage(zz);
+					component.damage(cheatDamage);
 				}
 			}
 			yield return new WaitForSeconds(1);
@@ -183,12 +183,12 @@ public class WallGameController : GameController
 	}
 	private void spawnCannon()
 	{
-		MexicanCannon ufo = Instantiate(cannonSource);
-		ufo.transform.parent = transform;
+		MexicanCannon cannon = Instantiate(cannonSource);
+		cannon.transform.parent = transform;
 		Vector3 spawnPos = (Quaternion.Euler(spawnAngle, Random.Range(0f, 360f), 0) * Vector3.down) * GameController.instance.planet.radius * 0.9f;
 
-		ufo.transform.position = spawnPos;
-		ufo.transform.rotation = Quaternion.FromToRotation(Vector3.up, spawnPos);
+		cannon.transform.position = spawnPos;
+		cannon.transform.rotation = Quaternion.FromToRotation(Vector3.up, spawnPos);
 	}
 	private void spawnUFO()
 	{
@@ -211,13 +211,13 @@ public class WallGameController : GameController
 			cb.setCountry(highChanceCountrys[Random.Range(0, highChanceCountrys.Length)]);
 		else
 		{
-			List<CountryData> city = new List<CountryData>();
-			city.AddRange(MainData.countryList);
+			List<CountryData> countries = new List<CountryData>();
+			countries.AddRange(MainData.countryList);
 			foreach (CountryData c in exceptionsCountrys)
 			{
-				city.Remove(c);
+				countries.Remove(c);
 			}
-			cb.setCountry(city[Random.Range(0, city.Count)]);
+			cb.setCountry(countries[Random.Range(0, countries.Count)]);
 		}
 		cb.name = cb.getCountry().name;
 		ImmigrantBehaviour immi = Instantiate(immigrantSource);
