@@ -7,16 +7,16 @@ public class Ally : MonoBehaviour {
 
     public static List<T> GetSpecific<T>()
     {
-        List<T> l = new List<T>();
-        foreach (Ally z in list)
+        List<T> result = new List<T>();
+        foreach (Ally ally in list)
         {
-            T o = z.GetComponent<T>();
-            if (o != null)
+            T component = ally.GetComponent<T>();
+            if (component != null)
             {
-                l.Add(o);
+                result.Add(component);
             }
         }
-        return l;
+        return result;
     }
 
     private void OnEnable()
