@@ -9,14 +9,14 @@ public class ShadowManager : MonoBehaviour
 
     public float ground = 68;
 
-    Matrix4x4[] ma = new Matrix4x4[0];
+    Matrix4x4[] matrices = new Matrix4x4[0];
 
     public bool test = true;
 
     void Update()
     {
-        if (ma.Length != ShadowObject.list.Count)
-            ma = new Matrix4x4[ShadowObject.list.Count];
+        if (matrices.Length != ShadowObject.list.Count)
+            matrices = new Matrix4x4[ShadowObject.list.Count];
         for (int i = 0; i < ShadowObject.list.Count; i++)
         {
             ShadowObject so = ShadowObject.list[i];
@@ -25,9 +25,9 @@ public class ShadowManager : MonoBehaviour
 
             if (test)
             {
-                ma[i] = Matrix4x4.TRS(tr.position.normalized * ground, Quaternion.FromToRotation(Vector3.up, tr.position), so.size * tr.transform.localScale / (1 + radius * 0.04f));
+                matrices[i] = Matrix4x4.TRS(tr.position.normalized * ground, Quaternion.FromToRotation(Vector3.up, tr.position), so.size * tr.localScale / (1 + radius * 0.04f));
             }
         }
-        Graphics.DrawMeshInstanced(starMesh, 0, starMaterial, ma, ma.Length, null, ShadowCastingMode.Off, false, this.gameObject.layer, null);
+        Graphics.DrawMeshInstanced(starMesh, 0, starMaterial, matrices, matrices.Length, null, ShadowCastingMode.Off, false, this.gameObject.layer, null);
     }
 }
