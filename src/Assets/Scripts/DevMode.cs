@@ -25,15 +25,13 @@ public class DevMode : MonoBehaviour
         MainData.unlockAllCountrys();
         MenuGameController.GameEpisode[] gameEpisodes = gameContrl.gameEpisodes;
         for (int i = 0; i < gameEpisodes.Length; i++) {
-            MenuGameController.GameEpisode gameEpisode = gameEpisodes[i];
-            MainData.unlockGameMode(gameEpisode.sceneName);
+            MainData.unlockGameMode(gameEpisodes[i].sceneName);
         }
         MenuComicController.AnimationData[] animations = comicContrl.animations;
         for (int j = 0; j < animations.Length; j++) {
             MenuComicController.AnimationData animationData = animations[j];
-            MenuComicController.AnimationData animationData2 = animationData;
             string animation;
-            if (animationData2.gameover == 0) {
+            if (animationData.gameover == 0) {
                 animation = animationData.id;
             }
             else {

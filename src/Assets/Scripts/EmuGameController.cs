@@ -82,8 +82,7 @@ public class EmuGameController : GameController {
 		this.createCountrys (this.commonLibrary.countrySource, countryNumber, false);
 		List<PlayerWeapon> weapons = new List<PlayerWeapon> ();
 		for (int i = 0; i < this.prefabWeapons.Length; i++) {
-			PlayerWeapon n=Instantiate (this.prefabWeapons [i].entity);
-			weapons.Add(n);
+			weapons.Add(Instantiate (this.prefabWeapons [i].entity));
 		}
 		weapons.AddRange (this.presetWeapons);
 		availableWeapons=weapons.ToArray();
@@ -130,17 +129,14 @@ public class EmuGameController : GameController {
 			}
 		}
 		for (int i = 0; i < this.kills.Count; i++) {
-			float t = Time.time;
-			KillMemory k = this.kills [i];
-			if (t - k.time >this.killRecordTime) {
+			if (Time.time - this.kills [i].time >this.killRecordTime) {
 				this.kills.RemoveAt (i);
 				i--;
 			}
 		}
 		float hp = 0;
 		for (int i = 0; i < FarmArea.list.Count; i++) {
-			FarmArea a = FarmArea.list [i];
-			hp += a.hp;
+			hp += FarmArea.list [i].hp;
 		}
 		this.happiness = hp / FarmArea.list.Count - this.innocentKill / 4f;
 		if (hp <= 0) {

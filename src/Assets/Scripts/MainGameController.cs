@@ -379,8 +379,7 @@ public class MainGameController : GameController {
         var candidate = new List<CrisisData>();
 
         for (var i = 0; i < crisises.Length; ++i) {
-            var spawn = crisises[i];
-            candidate.Add(spawn);
+            candidate.Add(crisises[i]);
         }
 
         yield return new WaitForSeconds(5f);

@@ -21,16 +21,14 @@ public class CountryData : ScriptableObject
 
 	public Texture2D getTexture()
 	{
-		var t = texture ? texture : (Resources.Load<Texture2D>("flag/" + name));
-		return t;
+		return texture ? texture : (Resources.Load<Texture2D>("flag/" + name));
 	}
 
 	public string getTitle()
 	{
 		if (!string.IsNullOrEmpty(title))
 			return title;
-		var t = name.Replace("_", " ");
-		return t.ToUpperInvariant();
+		return name.Replace("_", " ").ToUpperInvariant();
 	}
 
 	public bool initialUnlocked { get { return name == MainData.defaultCountry; } }
