@@ -162,12 +162,12 @@ public class CountryBall : CountryBallBase, IHittable {
 		}
 
 		{
-			var sortedLine = 0f;
+			var topPermission = 0f;
 			foreach (var i in actions) {
-				if (i.permission > sortedLine) sortedLine = i.permission;
+				if (i.permission > topPermission) topPermission = i.permission;
 			}
 			for (var i = 0; i < actions.Count; i++) {
-				if (actions [i].permission != sortedLine) {
+				if (actions [i].permission != topPermission) {
 					actions.RemoveAt (i);
 					i--;
 				}
@@ -256,11 +256,11 @@ public class CountryBall : CountryBallBase, IHittable {
 		var randomPos = randomQ * Vector3.up;
 		randomPos.y = 0;
 		var innerQ = Quaternion.FromToRotation (Vector3.forward, randomPos);
-		var lastQangle = Quaternion.Angle (Quaternion.identity, randomQ) / 10;
+		var walkDuration = Quaternion.Angle (Quaternion.identity, randomQ) / 10;
 		var timer = 0f;
 		var stop = false;
-		while (timer < lastQangle) {
-			test = "doWander " + timer / lastQangle;
+		while (timer < walkDuration) {
+			test = "doWander " + timer / walkDuration;
 			testRotation = new Quaternion[] {prevRotation, innerRotation, randomQ, innerQ};
 			testVector3 = new Vector3[] {randomV3, randomPos};
 			var dir = (Quaternion.RotateTowards (
@@ -284,7 +284,7 @@ public class CountryBall : CountryBallBase, IHittable {
 
 			timer += Time.deltaTime;
 
-			var r1 = Quaternion.Lerp (prevRotation, postRotation, timer / lastQangle);
+			var r1 = Quaternion.Lerp (prevRotation, postRotation, timer / walkDuration);
 			var r2 = Quaternion.Lerp (innerRotation, innerQ, timer / 0.5f);
 			transform.rotation = r1 * r2;
 			transform.position = r1 * Vector3.up * GameController.instance.planet.radius;
@@ -298,13 +298,13 @@ public class CountryBall : CountryBallBase, IHittable {
 		
 	IEnumerator doShock () {
 		test = "doShock";
-		var r = 10f;
+		var shockTimer = 10f;
 		resetPose ();
-		var prefR = transform.rotation;
+		var startRotation = transform.rotation;
 		setFace (Resources.Load<Texture2D> ("eyes/shocked"));
-		while (r > 0) {
-			r -= Time.deltaTime;
-			transform.rotation = prefR * Quaternion.Euler (0, UnityEngine.Random.Range (-10, 10), 0);
+		while (shockTimer > 0) {
+			shockTimer -= Time.deltaTime;
+			transform.rotation = startRotation * Quaternion.Euler (0, UnityEngine.Random.Range (-10, 10), 0);
 			yield return null;
 		}
 		doNextAction ();
@@ -318,23 +318,23 @@ public class CountryBall : CountryBallBase, IHittable {
 		setFace (Resources.Load<Texture2D> ("eyes/shocked"));
 		var prevRotation = Quaternion.FromToRotation (Vector3.up, transform.position);
 		var innerRotation = Quaternion.Inverse (prevRotation) * transform.rotation;
-		var r = damage.direction.magnitude * 7.2f;
-		var r_timer = damage.direction.magnitude * 0.25f;
+		var flyAngle = damage.direction.magnitude * 7.2f;
+		var flyDuration = damage.direction.magnitude * 0.25f;
 		var flyDir = Vector3.Cross (transform.position, damage.direction.normalized);
 		var startPos = transform.position;
-		var centerPos = Quaternion.AngleAxis (r / 2, flyDir) * transform.position;
-		var destPos = Quaternion.AngleAxis (r / 2, flyDir) * centerPos;
+		var centerPos = Quaternion.AngleAxis (flyAngle / 2, flyDir) * transform.position;
+		var destPos = Quaternion.AngleAxis (flyAngle / 2, flyDir) * centerPos;
 
 		centerPos = centerPos.normalized * (GameController.instance.planet.radius + 2);
 		destPos = destPos.normalized * GameController.instance.planet.radius;
 
 		var randomV3 = UnityEngine.Random.rotation * Vector3.forward;
 		var timer = 0f;
-		while (timer < r_timer) {
+		while (timer < flyDuration) {
 			timer += Time.deltaTime;
-			var rad = 360 - Vector3.Angle (startPos - centerPos, destPos - centerPos);
+			var angle = 360 - Vector3.Angle (startPos - centerPos, destPos - centerPos);
 			var dirVec = Vector3.Cross (destPos - centerPos, startPos - centerPos);
-			transform.position = (Quaternion.AngleAxis (rad * timer / r_timer, dirVec)) * (startPos - centerPos) + centerPos;
+			transform.position = (Quaternion.AngleAxis (angle * timer / flyDuration, dirVec)) * (startPos - centerPos) + centerPos;
 			transform.rotation = Quaternion.FromToRotation (Vector3.up, transform.position) * innerRotation;
 			yield return null;
 		}
@@ -480,9 +480,9 @@ public class CountryBall : CountryBallBase, IHittable {
 		var prevRotation = Quaternion.FromToRotation (Vector3.up, target.position);
 		var innerRotation = Quaternion.Inverse (prevRotation) * target.rotation;
 		var postRotation = Quaternion.FromToRotation (Vector3.up, look.position);
-		var randomPos = Quaternion.Inverse (prevRotation) * postRotation * Vector3.up;
-		randomPos.y = 0;
-		var innerQ = Quaternion.FromToRotation (Vector3.forward, randomPos);
+		var lookDirection = Quaternion.Inverse (prevRotation) * postRotation * Vector3.up;
+		lookDirection.y = 0;
+		var innerQ = Quaternion.FromToRotation (Vector3.forward, lookDirection);
 		return innerQ;
 	}
 
