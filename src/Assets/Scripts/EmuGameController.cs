@@ -176,8 +176,8 @@ public class EmuGameController : GameController {
 		this.uiLibrary.emulkCache = Emulk.list.Count;
 		this.emuSoundTimer += Time.deltaTime;
 		if (EmuEntity.list.Count > 0) {
-			if (this.emuSoundTimer > 1 / (1 + 0.01f * EmuEntity.list.Count) * this.emulkTimerRnd) {
-				this.emulkTimerRnd =UnityEngine. Random.Range (0.8f, 1.2f);
+			if (this.emuSoundTimer > 1 / (1 + 0.01f * EmuEntity.list.Count) * this.emuSoundTimerRnd) {
+				this.emuSoundTimerRnd =UnityEngine. Random.Range (0.8f, 1.2f);
 				MusicSoundController.playSound (this.emuSound [UnityEngine.Random.Range (0, this.emuSound.Length)], 1f);
 				this.emuSoundTimer = 0;
 			}
@@ -188,7 +188,7 @@ public class EmuGameController : GameController {
 	}
 	public AudioClip[] emuSound;
 	float emuSoundTimer = 0;
-	float emulkTimerRnd = 1;
+	float emuSoundTimerRnd = 1;
 	public float getEmuQuota() {
 		return 1;
 	}
@@ -261,15 +261,15 @@ public class EmuGameController : GameController {
 	}
 
 	void spawnNest() {
-		EmuNest np = Instantiate (emuNestSource);
+		EmuNest nest = Instantiate (emuNestSource);
 
 		for (int i = 0; i < 24; i++) {
-			np.transform.rotation = UnityEngine.Random.rotation;
-			np.transform.position = np.transform.rotation * new Vector3 (0, 1, 0) * GameController.instance.planet .radius;
+			nest.transform.rotation = UnityEngine.Random.rotation;
+			nest.transform.position = nest.transform.rotation * new Vector3 (0, 1, 0) * GameController.instance.planet .radius;
 			bool fit = true;
 			for (int j = 0; j < FarmArea.list.Count; j++) {
 				FarmArea a = FarmArea.list [j];
-				float length = (Vector3.Angle (np.transform.position, a.transform.position) / 360) * (GameController.instance.planet.radius * 2 * Mathf.PI);
+				float length = (Vector3.Angle (nest.transform.position, a.transform.position) / 360) * (GameController.instance.planet.radius * 2 * Mathf.PI);
 				if (length < a.radius * 1.5f) {
 					fit = false;
 				}
@@ -278,7 +278,7 @@ public class EmuGameController : GameController {
 				break;
 			}
 		}
-		nests.Add(np);
+		nests.Add(nest);
 	}
 
 	public static float getLearningCurve() {
