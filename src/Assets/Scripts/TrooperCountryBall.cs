@@ -218,15 +218,15 @@ public class TrooperCountryBall : CountryBallBase,IHittable {
 		var targetupRotation = Quaternion.FromToRotation(Vector3.forward,up);
 		
 		var speedRotation = moveSpeed/(GameController.instance.planet.radius * 2 * Mathf.PI)*360;
-		var eatTime = Vector3.Angle(transform.position,target)/speedRotation;
+		var travelTime = Vector3.Angle(transform.position,target)/speedRotation;
 		var curTime = 0f;
 		bool adjustedRotation = false;
-		while (curTime < eatTime)
+		while (curTime < travelTime)
 		{
 			var direction = (Quaternion.RotateTowards(Quaternion.identity,Quaternion.FromToRotation(lastFrameAxisRotation*Vector3.up,targetRotation*Vector3.up),1)*transform.position) - transform.position;;
 			curTime += Time.deltaTime;
 
-			var referenceTransformRotation = Quaternion.Lerp(lastFrameAxisRotation,targetRotation,curTime / eatTime);
+			var referenceTransformRotation = Quaternion.Lerp(lastFrameAxisRotation,targetRotation,curTime / travelTime);
 			Quaternion nextUpRotation = Quaternion.Lerp(lastUpRotation,targetupRotation,curTime/0.5f);
 			transform.rotation = MathUtil.direction2Rotation(direction, transform.position);
 			transform.position = referenceTransformRotation * Vector3.up *GameController.instance.planet.radius;

@@ -115,7 +115,7 @@ public class EnemyNuke : AdditionalAI
 		mid = mid.normalized * GameController.instance.planet.radius * 0.8f;
 		to = to.normalized * GameController.instance.planet.radius;
 
-		Vector3 rstAxis = UnityEngine.Random.rotation * Vector3.forward;
+		Vector3 spinAxis = UnityEngine.Random.rotation * Vector3.forward;
 
 		float t = 0;
 		while (t < throwDuration)
@@ -125,7 +125,7 @@ public class EnemyNuke : AdditionalAI
 			Vector3 axis = Vector3.Cross(to - mid, from - mid);
 
 			transform.position = Quaternion.AngleAxis(angle * t / throwDuration, axis) * (from - mid) + mid;
-			transform.rotation = Quaternion.AngleAxis(Time.deltaTime * 360, rstAxis) * transform.rotation;
+			transform.rotation = Quaternion.AngleAxis(Time.deltaTime * 360, spinAxis) * transform.rotation;
 			yield return null;
 		}
 
