@@ -156,18 +156,18 @@ public class GameController : MonoBehaviour {
 		for (int i = 0; i < number; i++) {
 			CountryBall player = Instantiate (commonLibrary.countrySource);
 			player.transform.parent = transform;
-			bool flag = true;
+			bool spaceFree = true;
 			do{
-				flag = true;
+				spaceFree = true;
 				player.transform.rotation = Random.rotation;
 				player.transform.position = player.transform.rotation * Vector3.up * instance.planet.radius;
 				foreach (CountryBall ball in CountryBall.list) {
 					if (ball != player && Vector3.Distance (ball.transform.position, player.transform.position) < 10f) {
-						flag = false;
+						spaceFree = false;
 						break;
 					}
 				}
-			} while(!flag);
+			} while(!spaceFree);
 			player.setCountry (MainData.countryList [Random.Range (0, MainData.countryList.Count)]);
 			player.name = player.getCountry().name;
 			if (withHat)

@@ -111,9 +111,9 @@ public class MainGameController : GameController {
         tutorLibrary.blackBlock1.gameObject.SetActive(false);
 
         var q = Camera.main.transform.rotation;
-        float rotateEue = 0;
-        while (rotateEue < 90 || Input.touchCount > 0) {
-            rotateEue += Quaternion.Angle(q, Camera.main.transform.rotation);
+        float rotatedAngle = 0;
+        while (rotatedAngle < 90 || Input.touchCount > 0) {
+            rotatedAngle += Quaternion.Angle(q, Camera.main.transform.rotation);
             q = Camera.main.transform.rotation;
             yield return null;
         }
