@@ -62,8 +62,8 @@ public class Cyclone : MonoBehaviour, IHittable
 
         if (!dead)
         {
-            float ang = speed / (GameController.instance.planet.radius * 3.1415927f * 2f) * 360f;
-            float ang2 = Mathf.PerlinNoise(gameObject.GetInstanceID(), Time.time * randomMultiply) * 3.1415927f * 2;
+            float ang = speed / (GameController.instance.planet.radius * Mathf.PI * 2f) * 360f;
+            float ang2 = Mathf.PerlinNoise(gameObject.GetInstanceID(), Time.time * randomMultiply) * Mathf.PI * 2;
             var v = new Vector2(Mathf.Sin(ang2), Mathf.Cos(ang2)) * ang * Time.deltaTime;
 
             transform.rotation = transform.rotation * Quaternion.Euler(v.x, 0, v.y);
