@@ -115,7 +115,7 @@ public class MexicanCannon : MonoBehaviour, IHittable
         {
             TempData.current.crisisFixedRecord++;
             MusicSoundController.playSound(dieSFX);
-            var newModel = Instantiate(dieEffect) as GameObject;
+            var newModel = Instantiate(dieEffect);
             newModel.transform.position = transform.position;
             newModel.transform.rotation = transform.rotation;
             Destroy(gameObject);

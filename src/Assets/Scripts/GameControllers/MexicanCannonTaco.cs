@@ -67,7 +67,7 @@ public class MexicanCannonTaco : Projectile
             }
         }
 
-        var newobject = Instantiate(hitVFX) as GameObject;
+        var newobject = Instantiate(hitVFX);
         newobject.transform.position = transform.position;
         newobject.transform.forward = transform.position;
 
