@@ -44,10 +44,8 @@ public class CoinSpawnModule : MonoBehaviour
 
             if (item.specialTag == "ChineseNewYear")
             {
-                DateSet firstDayDate = item;
-                start = System.DateTime.Parse(firstDayDate.startTime);
-                DateSet endDayDate = item;
-                var endDay = System.DateTime.Parse(endDayDate.endTime);
+                start = System.DateTime.Parse(item.startTime);
+                var endDay = System.DateTime.Parse(item.endTime);
                 var nextDayOfEnd = endDay.AddDays(1);
                 end = nextDayOfEnd.AddSeconds(-1);
             }
