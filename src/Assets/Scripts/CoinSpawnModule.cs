@@ -28,12 +28,12 @@ public class CoinSpawnModule : MonoBehaviour
     [Range(0f, 1f)]
     public float piggyChance = 0.08f;
 
-    GameObject source1, source2;
+    GameObject activeCoinSource, activePiggySource;
 
     private void Start()
     {
-        source1 = coinSource;
-        source2 = piggySource;
+        activeCoinSource = coinSource;
+        activePiggySource = piggySource;
 
         foreach (var item in dateSets)
         {
@@ -78,8 +78,8 @@ public class CoinSpawnModule : MonoBehaviour
 
             if (isTime)
             {
-                source1 = item.coinSource;
-                source2 = item.piggySource;
+                activeCoinSource = item.coinSource;
+                activePiggySource = item.piggySource;
             }
         }
     }
@@ -93,7 +93,7 @@ public class CoinSpawnModule : MonoBehaviour
             {
                 coinTimer -= coinTime;
 
-                spawn(source1, source2);
+                spawn(activeCoinSource, activePiggySource);
             }
         }
     }
