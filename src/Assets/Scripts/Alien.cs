@@ -153,11 +153,11 @@ public class Alien : MonoBehaviour, IHittable {
 	}
 		
 	public virtual void damage(DamageData damageData) {
-		var score = GetComponentInChildren<RepulsiveObject>();
-		if(!score || score.hp <= 0) return;
+		var repulsiveObj = GetComponentInChildren<RepulsiveObject>();
+		if(!repulsiveObj || repulsiveObj.hp <= 0) return;
 		ready2escape = true;
 
-		score.damage(damageData.damage);
+		repulsiveObj.damage(damageData.damage);
 
 		if(damageData.type == DamageData.DamageType.Electric) {
 			if(currentCoroutine != null) StopCoroutine(currentCoroutine);
@@ -166,7 +166,7 @@ public class Alien : MonoBehaviour, IHittable {
 
 		foreach(var g in flashingGameObject) FlashEffect.create(g, 0.5f);
 
-		if(score.hp <= 0 ) {
+		if(repulsiveObj.hp <= 0 ) {
 			StartCoroutine("goDie");
 		}
 	}
