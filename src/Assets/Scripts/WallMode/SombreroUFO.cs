@@ -18,7 +18,7 @@ public class SombreroUFO : MonoBehaviour, IHittable
     //sound
     public AudioClip chargeSound;
     public AudioClip shootSound;
-    private AudioSource shotSound;
+    private AudioSource chargeSoundSource;
 
     //attack
     public float hitRange = 16f;
@@ -96,7 +96,7 @@ public class SombreroUFO : MonoBehaviour, IHittable
     {
         if (chargeSound)
         {
-            shotSound = MusicSoundController.playSound(chargeSound, 0.8f);
+            chargeSoundSource = MusicSoundController.playSound(chargeSound, 0.8f);
         }
 
         float time = 0;
@@ -270,9 +270,9 @@ public class SombreroUFO : MonoBehaviour, IHittable
 
         locked = true;
 
-        if (shotSound)
+        if (chargeSoundSource)
         {
-            Destroy(shotSound);
+            Destroy(chargeSoundSource);
         }
 
         ufoRenderer.material.SetTextureOffset("_EmmTex", new Vector2(0, 0));
