@@ -18,7 +18,7 @@ public class WallGameExtraDeco : MonoBehaviour
         var playSunshine = angle < effectAngleRange;
         if (!MainData.settingData.downgradeGraphic)
         {
-            if (!sunshine.isPlaying && playSunshine != false)
+            if (!sunshine.isPlaying && playSunshine)
             {
                 sunshine.Play();
             }
@@ -28,7 +28,7 @@ public class WallGameExtraDeco : MonoBehaviour
             }
         }
 
-        if (!sunspark.isPlaying && playSunshine != false)
+        if (!sunspark.isPlaying && playSunshine)
         {
             sunspark.Play();
         }
