@@ -26,19 +26,19 @@ public class LeadingPath : MonoBehaviour
             mesh.Clear();
         }
 
-        int arcAngle = Mathf.CeilToInt(Vector3.Angle(startNormal, endNormal) / angle);
+        int segmentCount = Mathf.CeilToInt(Vector3.Angle(startNormal, endNormal) / angle);
 
         var startQuat = Quaternion.FromToRotation(Vector3.up, startNormal);
         var endQuat = Quaternion.FromToRotation(Vector3.up, endNormal);
 
-        Vector3[] vertices = new Vector3[(arcAngle + 1) * 2];
-        Vector2[] uvs = new Vector2[(arcAngle + 1) * 2];
-        int[] triangles = new int[arcAngle * 6];
+        Vector3[] vertices = new Vector3[(segmentCount + 1) * 2];
+        Vector2[] uvs = new Vector2[(segmentCount + 1) * 2];
+        int[] triangles = new int[segmentCount * 6];
         
-        for (int i = 0; i < arcAngle; i++)
+        for (int i = 0; i < segmentCount; i++)
         {
-            var start = Quaternion.Lerp(startQuat, endQuat, (float)i / (float)arcAngle);
-            var end = Quaternion.Lerp(startQuat, endQuat, (float)(i + 1) / (float)arcAngle);
+            var start = Quaternion.Lerp(startQuat, endQuat, (float)i / (float)segmentCount);
+            var end = Quaternion.Lerp(startQuat, endQuat, (float)(i + 1) / (float)segmentCount);
 
             var startPosition = start * Vector3.up;
             var endPosition = end * Vector3.up;
@@ -49,11 +49,11 @@ public class LeadingPath : MonoBehaviour
             float startAngle = Quaternion.Angle(start, endQuat);
             float endAngle = Quaternion.Angle(end, endQuat);
 
-            float endR = Mathf.Lerp(startRadius, endRadius, (float)(i + 1) / (float)arcAngle);
+            float endR = Mathf.Lerp(startRadius, endRadius, (float)(i + 1) / (float)segmentCount);
 
             if (i == 0)
             {
-                float startR = Mathf.Lerp(startRadius, endRadius, (float)i / (float)arcAngle);
+                float startR = Mathf.Lerp(startRadius, endRadius, (float)i / (float)segmentCount);
                 vertices[0] = startPosition * startR + offset;
                 vertices[1] = startPosition * startR - offset;
 
