@@ -93,11 +93,11 @@ public class MexicanCannon : MonoBehaviour, IHittable
                 var goalDirection = Quaternion.RotateTowards(Quaternion.identity, Quaternion.FromToRotation(standard * Vector3.up, planetStandard * Vector3.up), 1) * transform.position - transform.position;
 
 
-                var value1 = Quaternion.RotateTowards(standard, planetStandard, Time.deltaTime * moveSpeed);
-                var value2 = Quaternion.RotateTowards(standardRotation, goalRotation, Time.deltaTime * 180);
+                var nextStandard = Quaternion.RotateTowards(standard, planetStandard, Time.deltaTime * moveSpeed);
+                var nextStandardRotation = Quaternion.RotateTowards(standardRotation, goalRotation, Time.deltaTime * 180);
 
-                transform.rotation = value1 * value2;
-                transform.position = (value1) * Vector3.up * GameController.instance.planet.radius;
+                transform.rotation = nextStandard * nextStandardRotation;
+                transform.position = (nextStandard) * Vector3.up * GameController.instance.planet.radius;
             }
         }
     }
