@@ -61,7 +61,7 @@ public class EmuEntity : MonoBehaviour, IHittable {
 
         bool eating = false;
 
-        float raidusToAngle = 1 / (GameController.instance.planet.radius * 2 * Mathf.PI) * 360;
+        float unitAngle = 1 / (GameController.instance.planet.radius * 2 * Mathf.PI) * 360;
 
 
         Vector3 direction = transform.forward;
@@ -71,10 +71,10 @@ public class EmuEntity : MonoBehaviour, IHittable {
         {
             EmuGameController.KillMemory kill = kills[i];
             float angle = Vector3.Angle(transform.position, kill.position);
-            angle = 40 * raidusToAngle - angle;
+            angle = 40 * unitAngle - angle;
             if (angle > 0)
             {
-                direction -= (kill.position - transform.position) * Mathf.Clamp01(angle / (50 * raidusToAngle));
+                direction -= (kill.position - transform.position) * Mathf.Clamp01(angle / (50 * unitAngle));
                 eating = true;
             }
         }
@@ -110,10 +110,10 @@ public class EmuEntity : MonoBehaviour, IHittable {
                 continue;
             }
             float angle = Vector3.Angle(transform.position, entity.transform.position);
-            angle = 10 * raidusToAngle - angle;
+            angle = 10 * unitAngle - angle;
             if (angle > 0)
             {
-                direction -= (entity.transform.position - transform.position) * Mathf.Clamp01(angle / (10 * raidusToAngle));
+                direction -= (entity.transform.position - transform.position) * Mathf.Clamp01(angle / (10 * unitAngle));
             }
         }
 
@@ -125,10 +125,10 @@ public class EmuEntity : MonoBehaviour, IHittable {
                 continue;
             }
             float angle = Vector3.Angle(transform.position, entity.transform.position);
-            angle = (20) * raidusToAngle - angle;
+            angle = (20) * unitAngle - angle;
             if (angle > 0)
             {
-                direction -= (entity.transform.position - transform.position) * Mathf.Clamp01(angle / (20 * raidusToAngle));
+                direction -= (entity.transform.position - transform.position) * Mathf.Clamp01(angle / (20 * unitAngle));
             }
         }
 
