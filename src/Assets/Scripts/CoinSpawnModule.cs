@@ -28,12 +28,12 @@ public class CoinSpawnModule : MonoBehaviour
     [Range(0f, 1f)]
     public float piggyChance = 0.08f;
 
-    GameObject source1, source2;
+    GameObject activeCoinSource, activePiggySource;
 
     private void Start()
     {
-        source1 = coinSource;
-        source2 = piggySource;
+        activeCoinSource = coinSource;
+        activePiggySource = piggySource;
 
         foreach (var item in dateSets)
         {
@@ -44,10 +44,8 @@ public class CoinSpawnModule : MonoBehaviour
 
             if (item.specialTag == "ChineseNewYear")
             {
-                DateSet firstDayDate = item;
-                start = System.DateTime.Parse(firstDayDate.startTime);
-                DateSet endDayDate = item;
-                var endDay = System.DateTime.Parse(endDayDate.endTime);
+                start = System.DateTime.Parse(item.startTime);
+                var endDay = System.DateTime.Parse(item.endTime);
                 var nextDayOfEnd = endDay.AddDays(1);
                 end = nextDayOfEnd.AddSeconds(-1);
             }
@@ -80,8 +78,8 @@ public class CoinSpawnModule : MonoBehaviour
 
             if (isTime)
             {
-                source1 = item.coinSource;
-                source2 = item.piggySource;
+                activeCoinSource = item.coinSource;
+                activePiggySource = item.piggySource;
             }
         }
     }
@@ -95,7 +93,7 @@ public class CoinSpawnModule : MonoBehaviour
             {
                 coinTimer -= coinTime;
 
-                spawn(source1, source2);
+                spawn(activeCoinSource, activePiggySource);
             }
         }
     }
