@@ -66,9 +66,9 @@ public class McFreedomSystem : PlayerWeapon
 		}
 		else if (Random.value < 0.6f)
 		{
-			var removeList = TextManager.GetList(data.name, "united_state_america");
+			var usaList = TextManager.GetList(data.name, "united_state_america");
 			GameController.instance.commonLibrary.upperTextBubble.showText(
-			removeList[Random.Range(0, removeList.Count)], false
+			usaList[Random.Range(0, usaList.Count)], false
 			);
 		}
 		else
