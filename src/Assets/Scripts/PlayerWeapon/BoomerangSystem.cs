@@ -64,9 +64,9 @@ public class BoomerangSystem : PlayerWeapon
             progress = Mathf.MoveTowards(progress, 1, Time.deltaTime/throwTime);
         }
         float radius = GameController.instance.planet.radius;
-        float test = 1f/(radius*2*Mathf.PI)*360 * progress;
-        float val = Mathf.Lerp(radiusMin, radiusMax, Mathf.Sin(Time.time * Mathf.PI * 1) * 0.5f + 0.5f);
-        var pos = offset * Quaternion.Euler(0, period*360, 0) * Quaternion.Euler(val*test, 0, 0) * Vector3.up * (radius + 5);
+        float degreesPerUnit = 1f/(radius*2*Mathf.PI)*360 * progress;
+        float orbitRadius = Mathf.Lerp(radiusMin, radiusMax, Mathf.Sin(Time.time * Mathf.PI * 1) * 0.5f + 0.5f);
+        var pos = offset * Quaternion.Euler(0, period*360, 0) * Quaternion.Euler(orbitRadius*degreesPerUnit, 0, 0) * Vector3.up * (radius + 5);
         pos = Vector3.Lerp(Camera.main.transform.TransformPoint(new Vector3(0, -3, -3)), pos, progress);
         boomerang.position = pos;
         period += Time.deltaTime / spinTime;
@@ -81,19 +81,19 @@ public class BoomerangSystem : PlayerWeapon
 
         Gizmos.DrawLine(Vector3.zero, to);
 
-        float test = 1f/(radius*2*Mathf.PI)*360;
+        float degreesPerUnit = 1f/(radius*2*Mathf.PI)*360;
         var offset = Quaternion.FromToRotation(
             Vector3.up,
             Quaternion.AngleAxis(targetAngle, Camera.main.transform.right) * -Camera.main.transform.forward
         );
         for (int i = 0; i < 18; i ++)
         {
-            var pos1 = offset * Quaternion.Euler(0, (i+0)/18f*360, 0) * Quaternion.Euler(radiusMin*test, 0, 0) * Vector3.up * radius;
-            var pos2 = offset * Quaternion.Euler(0, (i+1)/18f*360, 0) * Quaternion.Euler(radiusMin*test, 0, 0) * Vector3.up * radius;
+            var pos1 = offset * Quaternion.Euler(0, (i+0)/18f*360, 0) * Quaternion.Euler(radiusMin*degreesPerUnit, 0, 0) * Vector3.up * radius;
+            var pos2 = offset * Quaternion.Euler(0, (i+1)/18f*360, 0) * Quaternion.Euler(radiusMin*degreesPerUnit, 0, 0) * Vector3.up * radius;
             Gizmos.DrawLine(pos1, pos2);
 
-            pos1 = offset * Quaternion.Euler(0, (i+0)/18f*360, 0) * Quaternion.Euler(radiusMax*test, 0, 0) * Vector3.up * radius;
-            pos2 = offset * Quaternion.Euler(0, (i+1)/18f*360, 0) * Quaternion.Euler(radiusMax*test, 0, 0) * Vector3.up * radius;
+            pos1 = offset * Quaternion.Euler(0, (i+0)/18f*360, 0) * Quaternion.Euler(radiusMax*degreesPerUnit, 0, 0) * Vector3.up * radius;
+            pos2 = offset * Quaternion.Euler(0, (i+1)/18f*360, 0) * Quaternion.Euler(radiusMax*degreesPerUnit, 0, 0) * Vector3.up * radius;
             Gizmos.DrawLine(pos1, pos2);
         }
     }
