@@ -19,7 +19,7 @@ public class EmuGroup : MonoBehaviour
         emuList = new Transform[number];
         posList = new Vector3[number];
         for (int i = 0; i < number; i++) {
-            Transform emu = ((Renderer)Instantiate(emuSource)).transform;
+            Transform emu = Instantiate(emuSource).transform;
             emu.parent = transform;
             Vector3 pos = new Vector3(Mathf.Lerp(spawnRect.xMin, spawnRect.xMax, (float)random.NextDouble()), 0, Mathf.Lerp(spawnRect.yMin, spawnRect.yMax, (float)random.NextDouble()));
             emu.localPosition = pos;
@@ -55,8 +55,7 @@ public class EmuGroup : MonoBehaviour
                 Vector3 pos = new Vector3(Mathf.Lerp(spawnRect.xMin, spawnRect.xMax, (float)random.NextDouble()), 0, Mathf.Lerp(spawnRect.yMin, spawnRect.yMax, (float)random.NextDouble()));
                 Bounds boundsInWorld = bounds;
                 boundsInWorld.center += pos;
-                Matrix4x4 oldMatrix =Matrix4x4.TRS(transform.TransformPoint(boundsInWorld.center), transform.rotation,transform.lossyScale);
-                Gizmos.matrix = oldMatrix;
+                Gizmos.matrix = Matrix4x4.TRS(transform.TransformPoint(boundsInWorld.center), transform.rotation,transform.lossyScale);
                 Gizmos.DrawWireCube(Vector3.zero, boundsInWorld.size);
             }
         }
