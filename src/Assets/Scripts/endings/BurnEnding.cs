@@ -50,11 +50,8 @@ public class BurnEnding : EndingBase
 
         yield return new WaitForSeconds(1);
 
-        string[] script = this.script;
         for (int i = 0; i < script.Length; i++) {
-            string line = script[i];
-            string text;
-            text = line;
+            string text = script[i];
             if (text.StartsWith("[a]")) {
                 MusicSoundController.playSound(controller.soundLibrary.talk);
                 textBubble1.SetActive(true);
