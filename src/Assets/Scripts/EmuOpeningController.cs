@@ -67,8 +67,7 @@ public class EmuOpeningController : MonoBehaviour
     IEnumerator speak()
     {
         List<string> script = TextManager.general.GetList(speakKey);
-        foreach (string line in script) {
-            string text = line;
+        foreach (string text in script) {
             float time = 2 + text.Length * 0.4f;
             subtitle.text = text;
             float start = Time.realtimeSinceStartup;
