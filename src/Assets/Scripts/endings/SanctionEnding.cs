@@ -44,10 +44,10 @@ public class SanctionEnding : EndingBase
 
         textBubble1.SetActive(true);
 
-        int lang = 0;
+        int step = 0;
         foreach (var item in script)
         {
-            if (lang == 0 && item == "[camera]")
+            if (step == 0 && item == "[camera]")
             {
                 textBubble1.SetActive(false);
                 textBubble2.SetActive(true);
@@ -55,14 +55,14 @@ public class SanctionEnding : EndingBase
                 camera1.gameObject.SetActive(false);
                 camera2.gameObject.SetActive(true);
 
-                lang++;
+                step++;
             }
             else
             {
                 // 播放对话配音
                 MusicSoundController.playSound(controller.soundLibrary.talk, 1f);
 
-                if (lang == 0)
+                if (step == 0)
                 {
                     textBubble1.GetComponentInChildren<Text>().text = item;
                     float t = Time.realtimeSinceStartup;
