@@ -94,16 +94,16 @@ public class EmuEnding : EndingBase
 
     IEnumerator doShooting(Transform ball)
     {
-        Quaternion quaternion = ball.localRotation;
+        Quaternion startRotation = ball.localRotation;
         GunFire gun = ball.GetComponentInChildren<GunFire>();
         Vector3 pos = gun.transform.localPosition;
         yield return new WaitForSeconds(UnityEngine.Random.Range(0f, 1f));
         while (true) {
-            ball.DOLocalRotateQuaternion(quaternion * Quaternion.Euler(0, UnityEngine.Random.Range(-25f, 25f), 0), UnityEngine.Random.Range(0.2f, 0.4f)).SetEase(Ease.Linear);
+            ball.DOLocalRotateQuaternion(startRotation * Quaternion.Euler(0, UnityEngine.Random.Range(-25f, 25f), 0), UnityEngine.Random.Range(0.2f, 0.4f)).SetEase(Ease.Linear);
             yield return new WaitForSeconds(0.3f);
 
-            int shoot = UnityEngine.Random.Range(5, 12);
-            for (int i = 0; i < shoot; i++) {
+            int shots = UnityEngine.Random.Range(5, 12);
+            for (int i = 0; i < shots; i++) {
                 gun.shoot();
                 MusicSoundController.playSound(shootSound, 0.5f);
                 yield return new WaitForSeconds(0.2f);
