@@ -8,7 +8,7 @@ public class BottomWeaponPanel : MonoBehaviour {
 
 	public void setWeapons (PlayerWeapon[] weapons) {
 		for(int a = 0; a < weapons.Length; a ++){
-			var newButton = Instantiate(sourceButton) as BottomWeaponButton;
+			var newButton = Instantiate(sourceButton);
 			newButton.target = weapons[a];
 			newButton.transform.SetParent(sourceButton.transform.parent);
 			newButton.transform.localScale = Vector3.one;
