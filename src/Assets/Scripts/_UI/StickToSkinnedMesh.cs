@@ -11,7 +11,7 @@ public class StickToSkinnedMesh : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		CountryBallBase main = GetComponentInParent<CountryBallBase>() as CountryBallBase;
+		CountryBallBase main = GetComponentInParent<CountryBallBase>();
 		if (main == null) {
 			Destroy (this);
 			return;
@@ -22,7 +22,7 @@ public class StickToSkinnedMesh : MonoBehaviour {
 	IEnumerator doThing ()
 	{
 		yield return null;
-		var main = GetComponentInParent<CountryBallBase> () as CountryBallBase;
+		var main = GetComponentInParent<CountryBallBase> ();
 		renderer = main.renderer;
 		if (mesh == null) {
 			mesh = new Mesh ();
