@@ -75,9 +75,9 @@ public class NewsPanelV2 : MonoBehaviour {
 	}
 
 	IEnumerator LoadImage(NewsPanelV2Item item, string imgLink) {
-		WWW ais = new WWW(url + imgLink);
-		yield return ais;
-		item.image.texture = ais.texture;
-		ais.Dispose();
+		WWW request = new WWW(url + imgLink);
+		yield return request;
+		item.image.texture = request.texture;
+		request.Dispose();
 	}
 }
