@@ -142,8 +142,8 @@ public class MenuAvatarController : MonoBehaviour {
 					MenuAvatarControllerProfile newbutton = GameObject.Instantiate(buttonSource);
 					buttons.Add(newbutton);
 					newbutton.GetComponent<RectTransform>().SetParent(buttonsPanel);
-					var valueX = (float)(j + 0.5f) / row;
-					var valueY = (float)(i + 0.5f) / col;
+					var valueX = (j + 0.5f) / row;
+					var valueY = (i + 0.5f) / col;
 					newbutton.transform.position = Vector3.Lerp(corners[1], corners[2], valueX) + (corners[0] - corners[1]) * valueY;
 					newbutton.transform.localScale = Vector3.one;
 					newbutton.transform.localRotation = Quaternion.identity;
