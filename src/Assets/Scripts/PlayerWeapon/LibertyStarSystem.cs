@@ -209,7 +209,7 @@ public class LibertyStarSystem : PlayerWeapon
 			{
 				sound.Stop();
 			}
-			else if (progress == 1 && !sound.isPlaying && progress == 1)
+			else if (progress == 1 && !sound.isPlaying)
 			{
 				sound.Play();
 			}
