@@ -461,7 +461,7 @@ public class MenuGameController : MonoBehaviour {
 		for(int i =0; i< weaponList.Length; i++)
 		{
 			var weapon = weaponList[i];
-			var button = Instantiate(buttonSource) as MenuGameControllerButton;
+			var button = Instantiate(buttonSource);
 			button.gameObject.SetActive(true);
 			button.transform.SetParent(buttonSource.transform.parent);
 			button.transform.localScale = Vector3.one;
