@@ -24,7 +24,7 @@ public class LitteringRubbish: MonoBehaviour, IHittable {
 				randomRot = Quaternion.Euler(Random.Range(0.0f, 360.0f), Random.Range(0.0f, 360.0f), Random.Range(0.0f, 360.0f));
 				break;
 		}
-		transform.transform.rotation = Quaternion.FromToRotation(Vector3.up, transform.position) * randomRot;
+		transform.rotation = Quaternion.FromToRotation(Vector3.up, transform.position) * randomRot;
 	}
 
 	public void damage(DamageData damageData) {

@@ -233,7 +233,7 @@ public class WallGameController : GameController
 			immi.money = true;
 			cb.setObject(moneyEquips[Random.Range(0, moneyEquips.Length)]);
 			GameObject model = Instantiate(moneyParticle);
-			model.transform.parent = cb.transform.transform;
+			model.transform.parent = cb.transform;
 			model.transform.localPosition = new Vector3(0, 5, 0);
 			model.transform.localEulerAngles = new Vector3(-90, 0, 0); ;
 		}
